@@ -1,0 +1,74 @@
+// Stand-in for the engine's immediate-mode GUI (IMGUI): OnGUI events, GUI.Button hit tests, key codes.
+namespace UnityEngine
+{
+    public enum EventType
+    {
+        MouseDown,
+        MouseUp,
+        KeyDown,
+        Repaint,
+        Used
+    }
+
+    public enum KeyCode
+    {
+        None,
+        Escape,
+        Return,
+        Space
+    }
+
+    public class Event
+    {
+        public static Event current { get; internal set; }
+
+        public EventType type { get; set; }
+
+        public Vector2 mousePosition { get; set; }
+
+        public KeyCode keyCode { get; set; }
+
+        public bool isKey
+        {
+            get { return type == EventType.KeyDown; }
+        }
+
+        public void Use()
+        {
+            type = EventType.Used;
+        }
+    }
+
+    public class GUIStyle
+    {
+        public static GUIStyle none { get; } = new GUIStyle();
+    }
+
+    public static class GUI
+    {
+        public static int depth { get; set; }
+
+        public static void DrawTexture(Rect position, Texture image)
+        {
+        }
+
+        // True only for a queued click inside the rect during this OnGUI pass; the click is then used.
+        public static bool Button(Rect position, Texture image, GUIStyle style)
+        {
+            Event e = Event.current;
+            if (e != null && e.type == EventType.MouseUp && position.Contains(e.mousePosition))
+            {
+                e.Use();
+                return true;
+            }
+            return false;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1080;
+
+        public static int height { get; set; } = 1920;
+    }
+}
