@@ -13,7 +13,7 @@ public class GatsSSTProvider : IValueProvider, ISSTProvider
             logger = new GatsSSTLog();
         }
 
-        client = new CustomURLGatsClient(gatsURL, localGatsFilename, UnityHttp.GetInstance(), logger);
+        client = new CustomURLGatsClient(gatsURL, localGatsFilename, DraperUnityHttpStringPoster.GetInstance(), logger);
         client.OnRemoteDataLoaded += CallOnGatsDataLoaded;
     }
 

@@ -121,6 +121,7 @@ public class ServerSideTunablesManager : MonoBehaviour, IValueProvider
             manager = _instance.injectionManager;
 
             Destroy(_instance.gameObject);
+            _instance = null;
         }
 
         Configure(environment, gameShortName, platform, version);
@@ -323,7 +324,7 @@ public class ServerSideTunablesManager : MonoBehaviour, IValueProvider
             provider.OnDestroy();
         }
 
-        _instance = null;
+        if (_instance == this) _instance = null;
     }
 
     public bool HasKey(string key)

@@ -1,0 +1,11 @@
+namespace LanroNix.Utilities
+{
+    public interface ILog
+    {
+        void Debug(string message);
+
+        void Warning(string message);
+
+        void Error(string message);
+    }
+}
