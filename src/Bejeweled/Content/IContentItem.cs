@@ -1,0 +1,7 @@
+namespace Bejeweled.Content
+{
+    public interface IContentItem
+    {
+        string Key();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Bejeweled.Content
+{
+    public interface IIconItem
+    {
+        Sprite GetIcon();
+    }
+}

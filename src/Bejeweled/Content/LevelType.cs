@@ -1,0 +1,8 @@
+namespace Bejeweled.Content
+{
+    public enum LevelType
+    {
+        Campaign,
+        DailyChallenge
+    }
+}

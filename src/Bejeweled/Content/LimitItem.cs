@@ -1,0 +1,10 @@
+using System;
+
+namespace Bejeweled.Content
+{
+    [Serializable]
+    public class LimitItem
+    {
+        public Limit Limit;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Bejeweled
+{
+    public interface ILocalPlayer
+    {
+        IPlayerProfile Profile { get; }
+        IMetagame Metagame { get; }
+    }
+}

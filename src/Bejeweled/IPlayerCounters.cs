@@ -1,0 +1,9 @@
+using Bejeweled.Content;
+
+namespace Bejeweled
+{
+    public interface IPlayerCounters
+    {
+        void Increment(CounterDescription counter);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Bejeweled.Persistence
+{
+    public interface IResolvable<T>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Bejeweled.Persistence
+{
+    [Serializable]
+    public class PersistableStringDictionary : PersistableDictionary<string>
+    {
+    }
+}

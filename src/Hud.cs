@@ -1,0 +1,42 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The screen's frame around the map and levels: the title sequence and the steps of the first
+/// launch.
+/// </summary>
+public class Hud : MonoBehaviour
+{
+    [SerializeField] private float titleScreenSequenceTime = 1f;
+
+    private bool showedPregameDialog;
+
+    /// <summary>The Hud of the scene; null when the scene has none.</summary>
+    public static Hud Instance { get; private set; }
+
+    public bool FinishedLoadingTitleScreenSequence { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    /// <summary>Runs the title slide-in; FinishedLoadingTitleScreenSequence is set when it ends.</summary>
+    public void DoTitleScreenSequence()
+    {
+        FinishedLoadingTitleScreenSequence = false;
+        StartCoroutine(TitleScreenSequence());
+    }
+
+    private IEnumerator TitleScreenSequence()
+    {
+        yield return new WaitForSeconds(titleScreenSequenceTime);
+        FinishedLoadingTitleScreenSequence = true;
+    }
+
+    /// <summary>Marks the pregame dialog step of the first launch as done.</summary>
+    public void ShowedPregameDialog()
+    {
+        showedPregameDialog = true;
+    }
+}
