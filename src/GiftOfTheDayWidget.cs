@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Lanronix.Facebook;
 
 /// <summary>
 /// Shows today's gift for one friend, or the completed marker once gifting is no longer allowed.

@@ -9,6 +9,9 @@ public class Hud : MonoBehaviour
 {
     [SerializeField] private float titleScreenSequenceTime = 1f;
 
+    /// <summary>The tutorial highlights on the HUD's live hub tabs.</summary>
+    public Bejeweled.FUE.FUEHelper fueHelper = new Bejeweled.FUE.FUEHelper();
+
     private bool showedPregameDialog;
 
     /// <summary>The Hud of the scene; null when the scene has none.</summary>
@@ -38,5 +41,15 @@ public class Hud : MonoBehaviour
     public void ShowedPregameDialog()
     {
         showedPregameDialog = true;
+    }
+
+    /// <summary>Shows the promotion's interstitial as a dialog; nothing without a prefab.</summary>
+    public void ShowInterstitial(Promotion promotion, GameObject interstitialPrefab)
+    {
+        GameObject dialog = DialogManager.Instance.ShowDialog(interstitialPrefab);
+        if (dialog != null)
+        {
+            dialog.GetComponent<PromotionInterstitial>().Setup(promotion);
+        }
     }
 }

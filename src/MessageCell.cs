@@ -353,7 +353,7 @@ public class MessageCell : MonoBehaviour
                 GameObject dialogGameObject = DialogManager.Instance.ShowDialog(this.giftMessagePrefab);
 
                 GiftMessageDialog dialog = dialogGameObject.GetComponent<GiftMessageDialog>();
-                dialog.Initialize( friendUid, giftKey, SourceNames.LiveHub);
+                dialog.Initialize( friendUid, giftKey, SourceNames.LiveHub, false);
             }
 		}
 		else
@@ -389,7 +389,7 @@ public class MessageCell : MonoBehaviour
             GiftMessageDialog dialog = dialogGameObject.GetComponent<GiftMessageDialog>();
             // OnClicked is passed as the dialog action, so the row also goes through its normal
             // click handling when the dialog invokes it.
-            dialog.Initialize(friendUid, "CharmMessageReply", isReplyDialog: true, action: OnClicked);
+            dialog.Initialize(friendUid, "CharmMessageReply", charmMessage: true, callback: OnClicked);
             dialog.SetFriendCharmMessage(charmMessage);
         }
     }

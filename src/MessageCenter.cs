@@ -4,6 +4,7 @@ using Bejeweled.Notifications;
 using Bejeweled.Platform;
 using Bejeweled.UI;
 using UnityEngine;
+using Lanronix.Facebook;
 
 /// <summary>
 /// Switches between the gifts page and a not-connected view according to the Facebook login state.

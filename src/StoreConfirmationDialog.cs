@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
+using Bejeweled;
 
 /// <summary>
 /// This class displays the confirmation dialog after a purchase has succeeded or failed.

@@ -1,4 +1,4 @@
-// Stand-in for the sound engine behind App.SoundManager: plays nothing, keeps the last event posted.
+// Stand-in for the sound engine behind App.SoundManager: plays nothing, keeps the last event posted and the last aux send.
 using UnityEngine;
 
 namespace LanroNix.Audio
@@ -13,6 +13,25 @@ namespace LanroNix.Audio
         {
             LastSoundEvent = eventName;
             LastEmitter = emitter;
+        }
+
+        public uint LastAuxBus { get; private set; }
+
+        public bool LastAuxActive { get; private set; }
+
+        public void SetGameParameter(AudioRTPC rtpc, float value, GameObject emitter)
+        {
+        }
+
+        public void SendCharmToAux(uint auxBusId, bool active, GameObject emitter)
+        {
+            LastAuxBus = auxBusId;
+            LastAuxActive = active;
+        }
+
+        public static SoundBankManager GetSoundBankManager()
+        {
+            return SoundBankManager.Instance;
         }
     }
 }

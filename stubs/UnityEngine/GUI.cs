@@ -46,10 +46,19 @@ namespace UnityEngine
 
     public static class GUI
     {
+        static GUI()
+        {
+            EngineLoop.Resetting += () => LastDrawn = null;
+        }
+
         public static int depth { get; set; }
+
+        /// <summary>For the host: the latest DrawTexture call's rect and texture.</summary>
+        internal static System.Tuple<Rect, Texture> LastDrawn { get; private set; }
 
         public static void DrawTexture(Rect position, Texture image)
         {
+            LastDrawn = System.Tuple.Create(position, image);
         }
 
         // True only for a queued click inside the rect during this OnGUI pass; the click is then used.

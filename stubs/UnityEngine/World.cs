@@ -269,7 +269,11 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            DestroyRoots(false);
+            // Objects that OnDestroy handlers create during the teardown are torn down as well.
+            for (int pass = 0; pass < 4 && Objects.Count > 0; pass++)
+            {
+                DestroyRoots(false);
+            }
             Objects.Clear();
             pendingDestroy.Clear();
             pendingStart.Clear();

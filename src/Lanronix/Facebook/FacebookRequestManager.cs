@@ -1,5 +1,5 @@
 using Bejeweled;
-using Bejeweled.App;
+using static Bejeweled.App;
 using Bejeweled.Platform;
 using Bejeweled.Content;
 using Bejeweled.Persistence;
@@ -577,19 +577,19 @@ namespace Lanronix.Facebook
         void RemoveGiftRequests(GiftDescription giftDescription, string[] fbids, RequestType requestType)
         {
             GiftRestrictions restrictions = null;
-            data.GiftRestrictions.TryGetValue(giftDescription.Key(), out restrictions);
+            GetTrackedData().GiftRestrictions.TryGetValue(giftDescription.Key(), out restrictions);
             if (restrictions == null)
             {
                 return;
             }
             restrictions.RemoveGiftRequests(requestType, fbids);
-            data.OnDataChanged();
+            GetTrackedData().OnDataChanged();
         }
 
         void AddGiftRequests(GiftDescription giftDescription, string[] fbids, RequestType requestType)
         {
             GiftRestrictions restrictions = null;
-            data.GiftRestrictions.TryGetValue(giftDescription.Key(), out restrictions);
+            GetTrackedData().GiftRestrictions.TryGetValue(giftDescription.Key(), out restrictions);
             if (restrictions == null)
             {
                 restrictions = new GiftRestrictions();
@@ -597,9 +597,9 @@ namespace Lanronix.Facebook
             // Initialize runs on existing entries too, not only new ones, before the send is
             // recorded.
             restrictions.Initialize(giftDescription);
-            data.SetRestrictionData(giftDescription, restrictions);
+            GetTrackedData().SetRestrictionData(giftDescription, restrictions);
             restrictions.AddGiftRequests(requestType, fbids);
-            data.OnDataChanged();
+            GetTrackedData().OnDataChanged();
         }
 
         /// <summary>
@@ -672,15 +672,15 @@ namespace Lanronix.Facebook
                 error.waitInSeconds = (long)Math.Ceiling((TimeOfDayClock.FromUnixTime(restriction.resetTime) - Bejeweled.App.Platform.TimeOfDayClock.CurrentTime.ToLocalTime()).TotalSeconds);
             }
             // Writes back the entry that was read; a null restriction never gets this far.
-            data.GiftRestrictions[giftDescription.Key()] = restriction;
-            data.OnDataChanged();
+            GetTrackedData().GiftRestrictions[giftDescription.Key()] = restriction;
+            GetTrackedData().OnDataChanged();
             return error;
         }
 
         GiftRestrictions GetGiftRestrictions(string giftKey)
         {
             GiftRestrictions restriction = null;
-            data.GiftRestrictions.TryGetValue(giftKey, out restriction);
+            GetTrackedData().GiftRestrictions.TryGetValue(giftKey, out restriction);
             return restriction;
         }
 

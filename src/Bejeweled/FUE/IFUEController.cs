@@ -1,0 +1,8 @@
+namespace Bejeweled.FUE
+{
+    public interface IFUEController
+    {
+        bool ShouldShowButtonFUE(FUETrigger[] triggers);
+        void ShowButtonFUE(FUETrigger[] triggers);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Bejeweled
+{
+    public enum SocialDialogType
+    {
+        AppRequest
+    }
+}

@@ -1,0 +1,8 @@
+namespace Bejeweled
+{
+    public enum SocialLoginType
+    {
+        LogIn,
+        LogOut
+    }
+}

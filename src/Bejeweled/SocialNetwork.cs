@@ -1,0 +1,7 @@
+namespace Bejeweled
+{
+    public enum SocialNetwork
+    {
+        Facebook
+    }
+}

@@ -1,0 +1,8 @@
+namespace Bejeweled
+{
+    public struct SocialProfile
+    {
+        public string uid;
+        public string firstName;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Lanronix.Facebook
+{
+    public enum RequestErrorType
+    {
+        None,
+        Restricted,
+        GiftingInProgress,
+        UserCanceled,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanronix.Facebook
+{
+    public enum RequestType
+    {
+        None,
+        Ask,
+        Gift
+    }
+}
