@@ -39,15 +39,10 @@ namespace Game.Tests
         {
         }
 
-        private static BejApp StartApp()
-        {
-            return new GameObject("App").AddComponent<BejApp>();
-        }
-
         [Fact]
         public void StartGivesAnInitializedAppWithItsServices()
         {
-            BejApp app = StartApp();
+            BejApp app = SceneBuilder.StartApp();
 
             Assert.Same(app, App.Instance);
             Assert.True(App.Instance.IsInitialized);
@@ -94,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void GoToLevelLoadsItsSceneAndGoToMapLeavesIt()
         {
-            BejApp app = StartApp();
+            BejApp app = SceneBuilder.StartApp();
             List<string> seen = new List<string>();
             App.Instance.EventManager.RegisterListenerForEvent<LevelLoaded>(e => seen.Add("loaded " + SceneManager.ActiveScene.name));
             App.Instance.EventManager.RegisterListenerForEvent<LevelUnloaded>(e => seen.Add("unloaded"));
@@ -117,7 +112,7 @@ namespace Game.Tests
         [Fact]
         public void LevelWhoseSceneDoesNotLoadFailsAndIsCleared()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             bool loaded = false;
             bool failed = false;
             App.Instance.EventManager.RegisterListenerForEvent<LevelLoaded>(e => loaded = true);
@@ -135,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void BackKeyClosesTheTopDialogOnlyWhenEnabled()
         {
-            BejApp app = StartApp();
+            BejApp app = SceneBuilder.StartApp();
             DialogManager manager = SceneBuilder.Add<DialogManager>();
             ProbeDialog prefab = SceneBuilder.Add<ProbeDialog>("Prefab", active: false);
             GameObject bottom = manager.ShowDialog(prefab.gameObject);
@@ -222,7 +217,7 @@ namespace Game.Tests
         [Fact]
         public void HeartbeatBeatsOncePerSecond()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             int beats = 0;
             App.Instance.Heartbeat.OnHeartbeatPerSecond += () => beats++;
 

@@ -23,7 +23,7 @@ namespace Game.Tests
             EngineLoop.Reset();
             // A failed bulk download of an earlier test would stop every widget from loading.
             CharmWidget.SkipDownloadingCharms();
-            new GameObject("App").AddComponent<Bejeweled.impl.BejApp>();
+            SceneBuilder.StartApp();
 
             widgetPrefab = Widget("CharmWidget");
 

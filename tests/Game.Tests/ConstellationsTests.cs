@@ -24,7 +24,7 @@ namespace Game.Tests
 
         private static void StartApp()
         {
-            new GameObject("App").AddComponent<Bejeweled.impl.BejApp>();
+            SceneBuilder.StartApp();
         }
 
         /// <summary>A constellation prefab with one sub per count, each with that many star placeholders.</summary>

@@ -6,13 +6,14 @@ using Bejeweled.Content;
 using Bejeweled.Persistence;
 using UnityEngine;
 using Xunit;
+using Game.Tests;
 
 public class PlayerTests
 {
     public PlayerTests()
     {
         EngineLoop.Reset();
-        new GameObject("App").AddComponent<Bejeweled.impl.BejApp>();
+        SceneBuilder.StartApp();
     }
 
     private static IPlayerProfile Profile

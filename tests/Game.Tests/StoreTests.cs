@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Bejeweled;
 using Bejeweled.Events;
 using Bejeweled.impl;
@@ -15,14 +13,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The store: its pages, purchases with coins and real money, and their confirmations.</summary>
-    public class StoreTests : IDisposable
+    public class StoreTests
     {
-        private const string LocalTunablesFile = "gatsSSTLocalFile.v2.local";
         private const int LivesTab = 0;
         private const int CoinsTab = 1;
         private const int ChestsTab = 2;
 
-        private readonly string tunablesFile = Path.Combine(Path.GetTempPath(), "store-tunables-" + Guid.NewGuid().ToString("N") + ".json");
         private readonly List<string> events = new List<string>();
         private readonly Transform prefabs;
         private DialogManager dialogs;
@@ -30,37 +26,16 @@ namespace Game.Tests
         public StoreTests()
         {
             EngineLoop.Reset();
-            File.Delete(Path.Combine(AppContext.BaseDirectory, LocalTunablesFile));
             GameObject folder = new GameObject("Prefabs");
             folder.SetActive(false);
             prefabs = folder.transform;
-        }
-
-        public void Dispose()
-        {
-            File.Delete(tunablesFile);
-            File.Delete(Path.Combine(AppContext.BaseDirectory, LocalTunablesFile));
         }
 
         #region Scene
 
         private void StartApp(int coins, string tunables = null)
         {
-            if (tunables != null)
-            {
-                File.WriteAllText(tunablesFile, tunables);
-                LocalPlayerSettings.SetTestUserTag(tunablesFile);
-            }
-            new GameObject("App").AddComponent<BejApp>();
-            if (tunables != null)
-            {
-                Stopwatch clock = Stopwatch.StartNew();
-                while (!ServerSideTunablesManager.Instance.HasOnlineData() && clock.Elapsed < TimeSpan.FromSeconds(5))
-                {
-                    EngineLoop.Frame();
-                    Thread.Sleep(2);
-                }
-            }
+            SceneBuilder.StartApp(tunables);
             dialogs = SceneBuilder.Add<DialogManager>("Dialogs");
             Inventory.AddInventory(InventoryItems.Coins, coins);
             EventManager manager = App.Instance.EventManager;
