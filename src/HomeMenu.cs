@@ -1,5 +1,7 @@
 using Bejeweled;
+using Events = Bejeweled.Events;
 using Facebook.Unity;
+using Lanronix.Facebook;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -8,6 +8,7 @@ using UnityEngine;
 public class Hud : MonoBehaviour
 {
     [SerializeField] private float titleScreenSequenceTime = 1f;
+    [SerializeField] private GameObject storeDialogPrefab;
 
     /// <summary>The tutorial highlights on the HUD's live hub tabs.</summary>
     public Bejeweled.FUE.FUEHelper fueHelper = new Bejeweled.FUE.FUEHelper();
@@ -35,6 +36,12 @@ public class Hud : MonoBehaviour
     {
         yield return new WaitForSeconds(titleScreenSequenceTime);
         FinishedLoadingTitleScreenSequence = true;
+    }
+
+    /// <summary>Opens the store on the coins tab (or the chests tab).</summary>
+    public void ShowCoinStore(string metricsSource, bool showCoinTab)
+    {
+        StoreDialog.Create(storeDialogPrefab, null, metricsSource, showCoinTab);
     }
 
     /// <summary>Marks the pregame dialog step of the first launch as done.</summary>

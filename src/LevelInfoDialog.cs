@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Bejeweled;
 using Bejeweled.Content;
 using Bejeweled.View;
+using Events = Bejeweled.Events;
 
 /// <summary>
 /// Level Info dialog is shown for a selected level, to start it or go back

@@ -1,4 +1,5 @@
 #region Using Declarations
+using Bejeweled;
 using Bejeweled.View;
 using System.Collections;
 using UnityEngine;

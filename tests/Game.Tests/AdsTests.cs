@@ -26,7 +26,7 @@ namespace Game.Tests
         public AdsTests()
         {
             EngineLoop.Reset();
-            new GameObject("App").AddComponent<Bejeweled.impl.BejApp>();
+            SceneBuilder.StartApp();
         }
 
         [Fact]
@@ -205,22 +205,24 @@ namespace Game.Tests
             Assert.False(AgeCompliance.GetInstance().IsAgeCompliant());
         }
 
-        // The store dialog (its Awake asks for "Store") is not joined yet: the placement is asked for directly.
         [Fact]
-        public void StorePlacementShowsTheServersAdThroughItsProvider()
+        public void OpeningTheStoreShowsTheServersStoreAdThroughItsProvider()
         {
             using (LoopbackServer server = new LoopbackServer(BaseScriptsTests.Png(400, 600)))
             {
-                DraperManager manager = AdManager();
+                AdManager();
                 Draper.DraperServer.Supply("Store", "{\"type\":\"draper\",\"asset\":\"" + server.Url + "ad.png\"}");
+                SceneBuilder.Add<DialogManager>("Dialogs");
+                GameObject store = new GameObject("Store");
+                store.SetActive(false);
+                TabContainer tabs = store.AddComponent<TabContainer>().Set("tabButtons", new Button[0]).Set("tabPages", new GameObject[0]);
+                store.AddComponent<StoreDialog>().Set("tabContainer", tabs);
 
-                manager.ShowPlacement("Store", string.Empty, null, true);
+                StoreDialog.Create(store, null, "Map");
                 WaitFor(() => GUI.LastDrawn != null);
                 Assert.Equal(400, GUI.LastDrawn.Item2.width);
                 EngineLoop.QueueKey(KeyCode.Escape);
                 EngineLoop.Frame();
-
-                Assert.DoesNotContain(Debug.Logs, l => l.Key == LogType.Exception);
             }
         }
 

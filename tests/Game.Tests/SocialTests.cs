@@ -25,7 +25,7 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             CharmWidget.SkipDownloadingCharms();
-            new GameObject("App").AddComponent<BejApp>();
+            SceneBuilder.StartApp();
             SceneBuilder.Add<DialogManager>("Dialogs");
             facebook = (SocialFacebookManager)SocialFactory.GetSocialNetworkManager(SocialNetwork.Facebook);
             facebook.AddFriend("f1", "Ann");

@@ -12,6 +12,28 @@ namespace Bejeweled.Events
     {
     }
 
+    /// <summary>Sent by AgeCompliance when the age service has confirmed the player's age.</summary>
+    public class NimbleRefreshAgeSuccess
+    {
+    }
+
+    /// <summary>Sent by AgeCompliance when the age service could not be reached.</summary>
+    public class NimbleRefreshAgeFailure
+    {
+    }
+
+    /// <summary>Sent by a boost button with none left: opens crafting for the boost.</summary>
+    public class CraftingDeeplink
+    {
+        public Bejeweled.Content.BoostDescription boostDescription;
+        public bool fromBoostWheel;
+    }
+
+    /// <summary>Sent by the debug cheat that resets the player's profile.</summary>
+    public class ResetPlayerProfileCheat
+    {
+    }
+
     /// <summary>Sent by ConstellationController when a star fill has ended.</summary>
     public class ConstellationDoneFilling
     {

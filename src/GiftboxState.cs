@@ -1,0 +1,8 @@
+public enum GiftboxState
+{
+    InActive,
+    IdleClosed,
+    ReadyToCollect,
+    OpenBox,
+    Remove
+}

@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+
+namespace LanroNix.EditorExtensions
+{
+    /// <summary>In the editor, limits an object field to objects that implement the interface.</summary>
+    public class InterfaceEditorAttribute : PropertyAttribute
+    {
+        public readonly Type InterfaceType;
+
+        public InterfaceEditorAttribute(Type interfaceType)
+        {
+            InterfaceType = interfaceType;
+        }
+    }
+}
