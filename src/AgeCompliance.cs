@@ -4,12 +4,14 @@ using UnityEngine;
 
 /// <summary>
 /// The age gate: the age the player entered (0 until then), kept across launches, and whether
-/// it is old enough for ads that are not child-directed. The age service confirms each age
-/// entered; NimbleRefreshAgeSuccess or NimbleRefreshAgeFailure reports its answer.
+/// it passes the age limit of ads that are not child-directed and of social features. The age
+/// service confirms each age entered; NimbleRefreshAgeSuccess or NimbleRefreshAgeFailure reports
+/// its answer.
 /// </summary>
 public class AgeCompliance
 {
     private const string UserAgeKey = "UserAge";
+    private const string ConfirmedAgeKey = "ConfirmedUserAge";
     private const int MinimumAge = 13;
 
     private static readonly AgeCompliance instance = new AgeCompliance();
@@ -39,15 +41,7 @@ public class AgeCompliance
     {
         if (success)
         {
-            PlayerPrefs.SetInt(UserAgeKey, age);
-        }
-        // The age may be entered before the app has started (nothing listens then).
-        if (App.Instance == null)
-        {
-            return;
-        }
-        if (success)
-        {
+            PlayerPrefs.SetInt(ConfirmedAgeKey, age);
             App.Instance.EventManager.SendEvent(new NimbleRefreshAgeSuccess());
         }
         else
@@ -56,9 +50,9 @@ public class AgeCompliance
         }
     }
 
-    /// <summary>False while no age has been entered.</summary>
+    /// <summary>False until the age service has confirmed an age at the limit.</summary>
     public bool IsAgeCompliant()
     {
-        return UserAge >= MinimumAge;
+        return PlayerPrefs.GetInt(ConfirmedAgeKey, 0) >= MinimumAge;
     }
 }

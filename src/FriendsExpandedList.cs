@@ -32,7 +32,7 @@ public class FriendsExpandedList : MonoBehaviour
         }
     }
 
-    public void Close()
+    private void Close()
     {
         if (closed)
         {

@@ -1,4 +1,4 @@
-/// <summary>The device's own check for a connection, apart from the service SDK's.</summary>
+/// <summary>A plain connectivity check, apart from the age service's request.</summary>
 public static class NetworkConnectionTester
 {
     public static bool IsConnectedToInternet()

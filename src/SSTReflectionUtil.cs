@@ -323,7 +323,7 @@ public class SSTReflectionUtil
 
             for (int arrayIdx = 0; arrayIdx < stringValueArrayFromServer.Length; arrayIdx++)
             {
-                ultimateArray[arrayIdx] = float.Parse(stringValueArrayFromServer[arrayIdx].Trim());
+                ultimateArray[arrayIdx] = float.Parse(stringValueArrayFromServer[arrayIdx].Trim(), System.Globalization.CultureInfo.InvariantCulture);
             }
             ultimateArrayObject = ultimateArray;
         }
@@ -397,7 +397,7 @@ public class SSTReflectionUtil
 
             for (int i = 0; i < stringValueArrayFromServer.Length; i++)
             {
-                ultimateList.Add(float.Parse(stringValueArrayFromServer[i].Trim()));
+                ultimateList.Add(float.Parse(stringValueArrayFromServer[i].Trim(), System.Globalization.CultureInfo.InvariantCulture));
             }
             ultimateObject = ultimateList;
         }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Bejeweled;
-using Bejeweled.Content;
 using UnityEngine;
 
 /// <summary>
@@ -11,29 +9,17 @@ public class SurpriseLootTableDescription : ScriptableObject
     public List<SurpriseLootDescription> SurpriseLootTable;
 
     /// <summary>
-    /// Draws an entry; with excludeOwned, entries the player already holds are left out unless
-    /// that leaves none.
+    /// Draws an entry. The store passes false and no caller sets the flag, so it has no effect.
     /// </summary>
-    public SurpriseLootDescription ChooseReward(bool excludeOwned)
+    public SurpriseLootDescription ChooseReward(bool flag)
     {
-        List<SurpriseLootDescription> candidates = SurpriseLootTable;
-        if (excludeOwned)
-        {
-            IPlayerInventory inventory = App.LocalPlayer.Profile.GetInventory();
-            candidates = SurpriseLootTable.FindAll(loot => !inventory.IsUnlocked((IInventoryItem)loot.LootItem));
-            if (candidates.Count == 0)
-            {
-                candidates = SurpriseLootTable;
-            }
-        }
-
         int total = 0;
-        foreach (SurpriseLootDescription loot in candidates)
+        foreach (SurpriseLootDescription loot in SurpriseLootTable)
         {
             total += loot.Weight;
         }
         int pick = Random.Range(0, total);
-        foreach (SurpriseLootDescription loot in candidates)
+        foreach (SurpriseLootDescription loot in SurpriseLootTable)
         {
             pick -= loot.Weight;
             if (pick < 0)

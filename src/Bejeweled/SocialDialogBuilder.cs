@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace Bejeweled
 {
     /// <summary>
-    /// A social dialog to show: the networks, texts, recipients, attached data and the handler that
-    /// gets its answer.
+    /// A social dialog to show: the recipients, the attached data and the handler that gets its
+    /// answer. Facebook is the only network and the app request the only dialog, so those
+    /// settings and the texts are not kept.
     /// </summary>
     public class SocialDialogBuilder
     {
@@ -20,16 +21,11 @@ namespace Bejeweled
 
             public Builder AddNetwork(SocialNetwork network)
             {
-                dialog.Networks.Add(network);
                 return this;
             }
 
             public Builder ConfigMessage(string title, string message, string objectId, bool isAsk)
             {
-                dialog.Title = title;
-                dialog.Message = message;
-                dialog.ObjectId = objectId;
-                dialog.IsAsk = isAsk;
                 return this;
             }
 
@@ -53,7 +49,6 @@ namespace Bejeweled
 
             public Builder SetConfig(Configurations configuration)
             {
-                dialog.DialogType = configuration.DialogType;
                 return this;
             }
 
@@ -63,12 +58,6 @@ namespace Bejeweled
             }
         }
 
-        public List<SocialNetwork> Networks { get; private set; } = new List<SocialNetwork>();
-        public SocialDialogType DialogType { get; private set; }
-        public string Title { get; private set; }
-        public string Message { get; private set; }
-        public string ObjectId { get; private set; }
-        public bool IsAsk { get; private set; }
         public string Data { get; private set; }
         public List<string> Recipients { get; private set; }
         public Action<bool, string> Handler { get; private set; }

@@ -1,5 +1,4 @@
-// Stand-in for the sound engine's bank loader: keeps the banks loaded from asset bundles, plays nothing.
-using System.Collections.Generic;
+// Stand-in for the sound engine's bank loader: accepts the banks loaded from asset bundles, plays nothing.
 using UnityEngine;
 
 namespace LanroNix.Audio
@@ -8,16 +7,12 @@ namespace LanroNix.Audio
     {
         internal static readonly SoundBankManager Instance = new SoundBankManager();
 
-        public readonly HashSet<TextAsset> LoadedBanks = new HashSet<TextAsset>();
-
         public void LoadSoundBankFromAssetBundle(TextAsset bank)
         {
-            LoadedBanks.Add(bank);
         }
 
         public void UnloadSoundBankFromAssetBundle(TextAsset bank)
         {
-            LoadedBanks.Remove(bank);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the sound engine behind App.SoundManager: plays nothing, keeps the last event posted and the last aux send.
+// Stand-in for the sound engine behind App.SoundManager: plays nothing, keeps the last event posted and the last aux bus.
 using UnityEngine;
 
 namespace LanroNix.Audio
@@ -17,8 +17,6 @@ namespace LanroNix.Audio
 
         public uint LastAuxBus { get; private set; }
 
-        public bool LastAuxActive { get; private set; }
-
         public void SetGameParameter(AudioRTPC rtpc, float value, GameObject emitter)
         {
         }
@@ -26,7 +24,6 @@ namespace LanroNix.Audio
         public void SendCharmToAux(uint auxBusId, bool active, GameObject emitter)
         {
             LastAuxBus = auxBusId;
-            LastAuxActive = active;
         }
 
         public static SoundBankManager GetSoundBankManager()

@@ -24,7 +24,7 @@ namespace Billing
             get { return true; }
         }
 
-        public static void PayNextPurchase()
+        internal static void PayNextPurchase()
         {
             _paidPurchases++;
         }

@@ -11,11 +11,7 @@ public class CopernicusObject
         LastUIBehavior = new[] { source, screen, element, action };
     }
 
-    /// <summary>The key of the last gift reported sent.</summary>
-    public string LastSentGift { get; private set; }
-
     public void ReportSendGift(Bejeweled.Content.GiftDescription gift)
     {
-        LastSentGift = gift == null ? null : gift.Key();
     }
 }

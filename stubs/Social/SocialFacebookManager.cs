@@ -1,7 +1,7 @@
 // Stand-in for the Facebook sign-in and social service: starts logged out; Login logs in the local player, and the save
 // follows the social id (FacebookRequestManager expects that); friends and incoming app requests exist only as the host
-// adds them; app-request dialogs answer on the next frame, reaching every recipient who is a friend (or cancelled, when
-// the host says the player cancels); invites are accepted.
+// adds them; app-request dialogs answer on the next frame with every recipient reached (less any the host says the
+// player unticks, or cancelled when the host says the player cancels); invites are accepted.
 using System;
 using System.Collections.Generic;
 using Bejeweled.Persistence;
@@ -31,8 +31,9 @@ namespace Bejeweled
         public SocialDialogBuilder LastDialog { get; private set; }
         public int InvitesSent { get; private set; }
 
-        /// <summary>Host knob: the player cancels the next dialog.</summary>
+        /// <summary>Host knobs: the player cancels the next dialog, or unticks this recipient in it.</summary>
         public bool CancelNextDialog;
+        public string UntickNextRecipient;
 
         public void AddFriend(string uid, string firstName)
         {
@@ -112,7 +113,9 @@ namespace Bejeweled
         {
             LastDialog = dialog;
             bool cancelled = CancelNextDialog;
+            string unticked = UntickNextRecipient;
             CancelNextDialog = false;
+            UntickNextRecipient = null;
             Dictionary<string, object> answer = new Dictionary<string, object>();
             if (cancelled)
             {
@@ -121,7 +124,7 @@ namespace Bejeweled
             else
             {
                 answer["request"] = "request" + (++dialogCount);
-                answer["to"] = (dialog.Recipients ?? new List<string>()).FindAll(friends.ContainsKey);
+                answer["to"] = dialog.Recipients.FindAll(id => id != unticked);
             }
             string text = JsonConvert.SerializeObject(answer);
             NextFrame(() => dialog.Handler(!cancelled, text));

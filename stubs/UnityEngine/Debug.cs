@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -76,11 +75,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0)
         {
             return values.TryGetValue(key, out object value) && value is int i ? i : defaultValue;
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
         }
 
         public static void DeleteAll()

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum EventType
     {
-        MouseDown,
         MouseUp,
         KeyDown,
         Repaint,
@@ -13,9 +12,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None,
-        Escape,
-        Return,
-        Space
+        Escape
     }
 
     public class Event

@@ -12,10 +12,6 @@ namespace UnityEngine
         internal bool InWorld;
         private bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }

@@ -27,11 +27,6 @@ namespace UnityEngine
         {
         }
 
-        internal Color[] Pixels
-        {
-            get { return pixels; }
-        }
-
         // A texture sized from the PNG IHDR header; 8x8 (the engine's error image) when the bytes are not a PNG.
         internal static Texture2D FromPng(byte[] data)
         {

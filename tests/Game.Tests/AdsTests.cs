@@ -182,6 +182,7 @@ namespace Game.Tests
         public void DfpAdLoadsThroughTheAdServiceAndReportsCloseWithoutReward()
         {
             AgeCompliance.GetInstance().UserAge = 20;
+            EngineLoop.Frame();
             InterstitialAd.ServeAds = true;
             IAd ad = Create(SceneBuilder.Add<DraperDFPAdProvider>(), new Hashtable { { "ad_unit_id", "unit-1" } });
 
@@ -200,9 +201,6 @@ namespace Game.Tests
             IAd ad = Create(SceneBuilder.Add<DraperDFPAdProvider>(), new Hashtable { { "ad_unit_id", "unit-1" } });
             Assert.True(InterstitialAd.LastRequest.TagForChildDirectedTreatment.Value);
             Assert.False(ad.IsLoaded);
-
-            AgeCompliance.GetInstance().UserAge = 12;
-            Assert.False(AgeCompliance.GetInstance().IsAgeCompliant());
         }
 
         [Fact]

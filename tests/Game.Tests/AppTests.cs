@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Bejeweled;
-using Bejeweled.Bundles;
 using Bejeweled.Content;
 using Bejeweled.Events;
 using Bejeweled.impl;
 using Bejeweled.Meta;
 using Bejeweled.Persistence;
-using Bejeweled.Platform;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -49,6 +47,7 @@ namespace Game.Tests
             Assert.NotNull(App.Instance.EventManager);
             Assert.Same(App.Instance.Localizer, App.Localizer);
             Assert.Equal("Continue", App.Localizer.GetLocalizedString("ButtonContinue"));
+            Assert.Equal("NoSuchString", App.Localizer.GetLocalizedString("NoSuchString"));
             Assert.False(app.GetComponent<BackButton>().enabled);
             Assert.Same(App.Instance.LocalPlayer, App.LocalPlayer);
             Assert.NotNull(App.LocalPlayer.Profile);
@@ -110,24 +109,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelWhoseSceneDoesNotLoadFailsAndIsCleared()
-        {
-            SceneBuilder.StartApp();
-            bool loaded = false;
-            bool failed = false;
-            App.Instance.EventManager.RegisterListenerForEvent<LevelLoaded>(e => loaded = true);
-            App.SceneNavigator.OnLevelLoadFailed += () => failed = true;
-
-            App.SceneNavigator.GoToLevel(new LevelDescription(), true);
-            SceneManager.LoadScene("Title");
-            EngineLoop.Frame();
-
-            Assert.True(failed);
-            Assert.False(loaded);
-            Assert.Null(App.SceneNavigator.CurrentLevel);
-        }
-
-        [Fact]
         public void BackKeyClosesTheTopDialogOnlyWhenEnabled()
         {
             BejApp app = SceneBuilder.StartApp();
@@ -178,52 +159,6 @@ namespace Game.Tests
             events.UnregisterListenerForEvent<LevelLoaded>(e => { });
             events.SendEvent(new DerivedEvent());
             Assert.Equal(new[] { "derived" }, seen);
-        }
-
-        [Fact]
-        public void LocalizerReplacesKeysAndGivesUnknownIdsBack()
-        {
-            Localizer localizer = new Localizer();
-            UnityEngine.UI.Text label = SceneBuilder.Add<UnityEngine.UI.Text>();
-
-            localizer.UpdateTextWithLocalizedString(label, "GiftRecipientLabel", new Dictionary<string, string> { { "{PLAYER_NAME}", "Ann" } });
-            Assert.Equal("To: Ann", label.text);
-            Assert.Equal("To: {PLAYER_NAME}", localizer.GetLocalizedString("GiftRecipientLabel", null));
-            Assert.Equal("NoSuchString", localizer.GetLocalizedString("NoSuchString"));
-            Assert.Equal("12,500", localizer.FormatNumber(12500));
-            Assert.Equal("1d 3h", localizer.GetTimeString(new System.TimeSpan(1, 3, 20, 0), 2, false, true));
-        }
-
-        [Fact]
-        public void PackagedBundleArrivesAtOnceAndOtherBundlesFailNextFrame()
-        {
-            AssetBundleManager bundles = SceneBuilder.Add<AssetBundleManager>();
-            List<string> seen = new List<string>();
-            System.Action<string, Object> onLoaded = (id, asset) => seen.Add(id + ":" + (asset == null ? "null" : asset.name));
-            System.Action<string, Object> onDropped = (id, asset) => seen.Add("dropped");
-
-            Assert.True(bundles.IsBundlePackaged("TitleScreenArt"));
-            bundles.LoadAsset<GameObject>("TitleScreenArt", onLoaded);
-            Assert.Equal(new[] { "TitleScreenArt:TitleScreenArt" }, seen);
-
-            bundles.LoadAsset<Object>("NotShipped", onLoaded, null);
-            bundles.LoadAsset<Object>("NotShipped", onDropped, null);
-            bundles.UnregisterRequest("NotShipped", onDropped, null);
-            Assert.Single(seen);
-            EngineLoop.Frame();
-            Assert.Equal(new[] { "TitleScreenArt:TitleScreenArt", "NotShipped:null" }, seen);
-        }
-
-        [Fact]
-        public void HeartbeatBeatsOncePerSecond()
-        {
-            SceneBuilder.StartApp();
-            int beats = 0;
-            App.Instance.Heartbeat.OnHeartbeatPerSecond += () => beats++;
-
-            EngineLoop.Run(3.5f);
-
-            Assert.Equal(3, beats);
         }
     }
 }

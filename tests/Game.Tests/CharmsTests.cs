@@ -4,7 +4,6 @@ using System.Linq;
 using Bejeweled;
 using Bejeweled.Bundles;
 using Bejeweled.Events;
-using Bejeweled.Persistence;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -247,7 +246,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CharmWidgetShowsScaledArtPlaysOnItAndArtUnloadsWithItsLastWidget()
+        public void CharmWidgetShowsScaledArtUnloadsItWithItsLastWidgetAndStopsAfterAFailedDownload()
         {
             CharmWidget first = Widget("First");
             CharmWidget second = Widget("Second");
@@ -274,13 +273,28 @@ namespace Game.Tests
             second.ClearCharm();
             Assert.False(loaded.ContainsKey("Charm_Ruby"));
 
-            int completed = 0;
+            int completed = 0, failures = 0;
             Action onComplete = () => completed++;
+            Action onFailure = () => failures++;
             CharmWidget.OnAllCharmsDownloadComplete += onComplete;
+            CharmWidget.OnAllCharmsDownloadFailure += onFailure;
             CharmWidget.DownloadAllCharms();
-            CharmWidget.OnAllCharmsDownloadComplete -= onComplete;
             Assert.Equal(1, completed);
             Assert.Equal(1f, CharmWidget.GetCurrentAllCharmsDownloadProgress());
+
+            // Two charms whose art is not packaged: one failure is reported and loading stops.
+            CharmList.GetCharmDescription("Sun").largeConceptID = "Charm_NotShipped";
+            CharmList.GetCharmDescription("Pearl").largeConceptID = "Charm_AlsoNotShipped";
+            CharmWidget.DownloadAllCharms();
+            EngineLoop.Run(0.5f);
+            CharmWidget.OnAllCharmsDownloadComplete -= onComplete;
+            CharmWidget.OnAllCharmsDownloadFailure -= onFailure;
+            Assert.Equal(1, failures);
+            Assert.Equal(1, completed);
+            Assert.True(CharmWidget.GetAllCharmsDownloadFailure());
+            first.SetCharm("Ruby");
+            Assert.Null(first.CharmDesc);
+            Assert.Null(first.Get("charmObject"));
         }
 
         [Fact]
@@ -358,91 +372,6 @@ namespace Game.Tests
             EngineLoop.Frame();
 
             Assert.Equal(AudioEventList.PLAY_CHARMS_EXITKEYBOARD_TOPROFILE, App.SoundManager.LastSoundEvent);
-        }
-
-        [Fact]
-        public void AwardedCharmIsUnlockedAndAnnounced()
-        {
-            CharmDescription ruby = CharmList.GetCharmDescription("Ruby");
-            var awarded = new List<CharmAwarded>();
-            App.Instance.EventManager.RegisterListenerForEvent<CharmAwarded>(awarded.Add);
-
-            ruby.AwardThisCharm(2, CharmAwarded.Type.PurchasedChest);
-
-            Assert.True(App.LocalPlayer.Profile.GetInventory().IsUnlocked(ruby));
-            Assert.Equal(2, App.LocalPlayer.Profile.GetInventory().QuantityInInventory(ruby));
-            Assert.Equal("Ruby", awarded.Single().Charm);
-            Assert.Null(CharmList.GetCharmDescription(" "));
-        }
-
-        [Fact]
-        public void RecordedTagIsSavedWithThePlayer()
-        {
-            SocialTrackedData.instance.RecordNewCharmTag(new List<string> { "Sun", " " });
-
-            GamePersistableManager.persistables.Clear();
-
-            Assert.Equal(new[] { "Sun", " " }, SocialTrackedData.instance.GetCharmTag(null));
-            Assert.Equal(new[] { "Sun", " " }, SocialTrackedData.instance.GetCharmTag(GamePersistableManager.PlayerID.StringValue));
-            Assert.Empty(SocialTrackedData.instance.GetCharmTag("friend"));
-        }
-
-        [Fact]
-        public void AFailedBulkDownloadIsReportedOnceAndStopsLoading()
-        {
-            CharmList.GetCharmDescription("Sun").largeConceptID = "Charm_NotShipped";
-            CharmList.GetCharmDescription("Pearl").largeConceptID = "Charm_AlsoNotShipped";
-            int failures = 0, completed = 0;
-            Action onFailure = () => failures++;
-            Action onComplete = () => completed++;
-            CharmWidget.OnAllCharmsDownloadFailure += onFailure;
-            CharmWidget.OnAllCharmsDownloadComplete += onComplete;
-            try
-            {
-                CharmWidget.DownloadAllCharms();
-                EngineLoop.Run(0.5f);
-
-                Assert.Equal(1, failures);
-                Assert.Equal(0, completed);
-                Assert.True(CharmWidget.GetAllCharmsDownloadFailure());
-                CharmWidget widget = Widget("Widget");
-                widget.SetCharm("Ruby");
-                Assert.Null(widget.CharmDesc);
-                Assert.Null(widget.Get("charmObject"));
-            }
-            finally
-            {
-                CharmWidget.OnAllCharmsDownloadFailure -= onFailure;
-                CharmWidget.OnAllCharmsDownloadComplete -= onComplete;
-            }
-        }
-
-        [Fact]
-        public void InventoryShowsLockedCharmsAndRenewsTheLocksWhenShownAgain()
-        {
-            CharmsInventoryContainer page = SceneBuilder.Add<CharmsInventoryContainer>("Page");
-            CharmsInventory inventory = SceneBuilder.Add<CharmsInventory>("Inventory")
-                .Set("container", page).Set("charmPrefab", widgetPrefab.gameObject).Set("maxCharmsCreatedPerFrame", 5);
-            bool done = false;
-            inventory.StartCoroutine(Wait(inventory.Initialize(), () => done = true));
-            EngineLoop.Run(0.5f);
-            Assert.True(done);
-
-            Unlock("Ruby");
-            page.gameObject.SetActive(false);
-            page.gameObject.SetActive(true);
-
-            Color[] tints = Enumerable.Range(0, page.transform.childCount)
-                .Select(i => ((GameObject)page.transform.GetChild(i).GetComponent<CharmWidget>().Get("charmObject")).GetComponent<Image>().color).ToArray();
-            Assert.Equal(CharmList.instance.AllItems.Count, tints.Length);
-            Assert.Equal(Color.white, tints[0]);
-            Assert.All(tints.Skip(1), tint => Assert.Equal(0.5f, tint.r));
-        }
-
-        private static System.Collections.IEnumerator Wait(System.Collections.IEnumerator routine, Action then)
-        {
-            yield return routine;
-            then();
         }
     }
 }

@@ -22,11 +22,6 @@ namespace Game.Tests
             EngineLoop.Reset();
         }
 
-        private static void StartApp()
-        {
-            SceneBuilder.StartApp();
-        }
-
         /// <summary>A constellation prefab with one sub per count, each with that many star placeholders.</summary>
         private static ConstellationController BuildPrefab(params int[] starsPerSub)
         {
@@ -95,11 +90,10 @@ namespace Game.Tests
             Assert.Equal(Enumerable.Range(1, 16), sorted.Select(d => d.SortOrderValue));
             Assert.Same(Constellations.BlueBatGem, Constellations.All.AllItems[0]);
             Assert.Same(ConstellationUnlockables.All.AllItems, ConstellationUnlockables.All.Items());
-            Assert.Same(ConstellationUnlockables.StoreChestUnlockable, ConstellationUnlockables.FromKey("store_chest_unlockable"));
         }
 
         [Fact]
-        public void MergeKeepsTheFurtherProgressAndTopsUpPendingStars()
+        public void MergeKeepsTheFurtherProgressBreaksTiesAndTopsUpPendingStars()
         {
             // Sent: Pegasus (12) + 2 + 9 pending = 23; server: 12 + RainDeer's first sub (4) = 16, but further on.
             ConstellationData sent = Progress(1, 0, 2, 9);
@@ -112,6 +106,17 @@ namespace Game.Tests
             Assert.Equal(new[] { 1, 1, 0, 7 }, new[] { resolved.CurrentConstellationIndex, resolved.CurrentSubConstellationIndex, resolved.CurrentStarCount, resolved.PendingStars });
             Assert.True(resolved.AreConstellationsComplete);
             Assert.Equal(0, server.PendingStars);
+
+            // Equal progress: more pending stars win, then the sent data.
+            sent = Progress(2, 1, 3, 1);
+            server = Progress(2, 1, 3, 2);
+            Assert.Equal(2, Resolve(sent, server).PendingStars);
+            server.PendingStars = 1;
+            sent.LevelOverrides.Dictionary["level_2"] = "sent";
+            server.LevelOverrides.Dictionary["level_2"] = "server";
+            resolved = Resolve(sent, server);
+            Assert.Equal("sent", resolved.LevelOverrides.Dictionary["level_2"]);
+            Assert.False(resolved.AreConstellationsComplete);
         }
 
         [Fact]
@@ -134,7 +139,7 @@ namespace Game.Tests
         [Fact]
         public void InitializeBuildsTheSubsAndPendingStarsFillOverTheFillTime()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             ConstellationController constellation = Object.Instantiate(BuildPrefab(3, 4, 5));
             bool initialized = false;
 
@@ -165,7 +170,7 @@ namespace Game.Tests
         [Fact]
         public void CompletingASubActivatesTheNextAndTheConstellationCompleteShowsTheBackgroundOnce()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             ConstellationController constellation = Object.Instantiate(BuildPrefab(2, 3));
             constellation.Initialize(Constellations.Felix, false, 0, 2);
             SubConstellationController next = constellation.SubConstellationControllers[1];
@@ -213,24 +218,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MergeTiesGoToMorePendingStarsThenToTheSentData()
-        {
-            ConstellationData sent = Progress(2, 1, 3, 1);
-            ConstellationData server = Progress(2, 1, 3, 2);
-            Assert.Equal(2, Resolve(sent, server).PendingStars);
-
-            server.PendingStars = 1;
-            sent.LevelOverrides.Dictionary["level_2"] = "sent";
-            server.LevelOverrides.Dictionary["level_2"] = "server";
-            ConstellationData resolved = Resolve(sent, server);
-            Assert.Equal("sent", resolved.LevelOverrides.Dictionary["level_2"]);
-            Assert.False(resolved.AreConstellationsComplete);
-        }
-
-        [Fact]
         public void AFillStopsWhenTheSubCompletesAndNoStarsCallsBackAtOnce()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             ConstellationController constellation = Object.Instantiate(BuildPrefab(3, 3));
             constellation.Initialize(Constellations.Pegasus, false, 0, 2);
             int stars = 0;
@@ -257,7 +247,7 @@ namespace Game.Tests
         [Fact]
         public void ProgressAndLevelOverridesSurviveASaveAndLoad()
         {
-            StartApp();
+            SceneBuilder.StartApp();
             ConstellationData data = GamePersistableManager.GetPersistable<ConstellationData>(null);
             data.PendingStars = 4;
             data.CurrentConstellationIndex = 2;

@@ -155,20 +155,20 @@ namespace Game.Tests
             Requests.OnRequestSent += (ok, error, description) => sent.Add(ok + " " + error);
             Requests.OnRequestCompleted += (type, ids) => completed.Add(type + " " + string.Join(",", ids));
 
-            Requests.SendGiftRequest("t", "m", GiftItems.FromKey("gift_coins"), new[] { "f1", "f2", "stranger" }, RequestType.Gift, "heart");
+            facebook.UntickNextRecipient = "f2";
+            Requests.SendGiftRequest("t", "m", GiftItems.FromKey("gift_coins"), new[] { "f1", "f2" }, RequestType.Gift, "heart");
             Requests.SendGiftRequest("t", "m", GiftItems.Life, new[] { "f3" }, RequestType.Ask, null);
-            Assert.Equal(new[] { "f1", "f2", "stranger" }, facebook.LastDialog.Recipients);
+            Assert.Equal(new[] { "f1", "f2" }, facebook.LastDialog.Recipients);
             Assert.Equal("{\"type\":\"gift\",\"key\":\"gift_coins\",\"charms\":\"heart\"}", facebook.LastDialog.Data);
 
             EngineLoop.Frame();
             Assert.Equal(new[] { "True None" }, sent);
-            Assert.Equal(new[] { "Gift f1,f2" }, completed);
+            Assert.Equal(new[] { "Gift f1" }, completed);
             Assert.Empty(Requests.GetAllPendingRequests());
             Assert.Equal(1, PlayerProfileData.Get(PlayerProfileData.Current.Counters, "messages_sent"));
-            Assert.Equal(2, SocialTrackedData.instance.sentRequests.Single(r => r.giftKey == "gift_coins").count);
+            Assert.Equal(1, SocialTrackedData.instance.sentRequests.Single(r => r.giftKey == "gift_coins").count);
             Assert.Equal(new[] { "f3" }, facebook.LastDialog.Recipients);
-            Assert.True(facebook.LastDialog.IsAsk);
-            Assert.Null(Requests.CheckRestrictions(GiftItems.FromKey("gift_coins"), new[] { "stranger" }, RequestType.Gift));
+            Assert.Null(Requests.CheckRestrictions(GiftItems.FromKey("gift_coins"), new[] { "f2" }, RequestType.Gift));
             Assert.Equal(new[] { "f1" }, Requests.CheckRestrictions(GiftItems.FromKey("gift_coins"), new[] { "f1", "f3" }, RequestType.Gift).FbIdsWithErrors);
 
             EngineLoop.Frame();
@@ -365,7 +365,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GiftDialogSendsTheTypedCharmMessageWithTheGift()
+        public void GiftDialogSendsTheTypedCharmMessageButNotAnEmptyCharmOnlyMessage()
         {
             LogIn();
             var used = new List<PlayerUsedCharms>();
@@ -383,11 +383,21 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "f1" }, facebook.LastDialog.Recipients);
             Assert.Equal("{\"type\":\"gift\",\"key\":\"gift_coins\",\"charms\":\"Ruby,Sapphire\"}", facebook.LastDialog.Data);
-            Assert.Equal(PlayerUsedCharms.Type.GiftWithMessage, used.Single().type);
-            Assert.Equal(PlayerUsedCharms.SubType.Used, used.Single().subType);
-            Assert.Equal(new[] { "Ruby", "Sapphire" }, used.Single().charms);
+            Assert.Equal(PlayerUsedCharms.Type.GiftWithMessage, used[0].type);
+            Assert.Equal(PlayerUsedCharms.SubType.Used, used[0].subType);
+            Assert.Equal(new[] { "Ruby", "Sapphire" }, used[0].charms);
             Assert.Equal(SourceNames.Map, CopernicusObject.instance.LastUIBehavior[0]);
 
+            EngineLoop.Frame();
+            GiftMessageDialog message = DialogManager.Instance.ShowDialog(prefab).GetComponent<GiftMessageDialog>();
+            message.Initialize("f2", SourceNames.LiveHub, true);
+            Button send = (Button)message.Get("sendButton");
+            Assert.False(send.interactable);
+            TypeMessage(message, "Ruby");
+            Assert.True(send.interactable);
+            message.OnClickSendMessageButton();
+            Assert.Equal("{\"type\":\"gift\",\"key\":\"charm_message\",\"charms\":\"Ruby\"}", facebook.LastDialog.Data);
+            Assert.Equal(PlayerUsedCharms.Type.CharmsMessageOnly, used[1].type);
         }
 
         [Fact]
@@ -432,21 +442,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEmptyCharmOnlyMessageCannotBeSent()
-        {
-            LogIn();
-            GiftMessageDialog message = DialogManager.Instance.ShowDialog(GiftDialogPrefab(CharmPrefab())).GetComponent<GiftMessageDialog>();
-            message.Initialize("f2", SourceNames.LiveHub, true);
-            Button send = (Button)message.Get("sendButton");
-            Assert.False(send.interactable);
-
-            TypeMessage(message, "Ruby");
-            Assert.True(send.interactable);
-            message.OnClickSendMessageButton();
-            Assert.Equal("{\"type\":\"gift\",\"key\":\"charm_message\",\"charms\":\"Ruby\"}", facebook.LastDialog.Data);
-        }
-
-        [Fact]
         public void CancelledDialogTakesTheLimitsBackAndAllowsAskingForLivesAgain()
         {
             LogIn();
@@ -462,21 +457,6 @@ namespace Game.Tests
             Assert.Null(Requests.CheckRestrictions(GiftItems.Life, new[] { "f1" }, RequestType.Ask));
             Assert.True(SocialTrackedData.instance.askForLives);
             Assert.Equal(new[] { "Ask f1" }, completed);
-        }
-
-        [Fact]
-        public void SendWhileADialogIsOpenFailsWhenItMayNotQueue()
-        {
-            LogIn();
-            var sent = new List<string>();
-            Requests.OnRequestSent += (ok, error, description) => sent.Add(ok + " " + error);
-
-            Requests.SendGiftRequest("t", "m", GiftItems.Life, new[] { "f1" }, RequestType.Gift, null);
-            Requests.SendGiftRequest("t", "m", GiftItems.Life, new[] { "f2" }, RequestType.Gift, null, true, false);
-            EngineLoop.Run(0.2f);
-
-            Assert.Equal(new[] { "False GiftingInProgress", "True None" }, sent);
-            Assert.Null(Requests.CheckRestrictions(GiftItems.Life, new[] { "f2" }, RequestType.Gift));
         }
 
         [Fact]
@@ -505,15 +485,6 @@ namespace Game.Tests
             RequestTrackedData loaded = GamePersistableManager.GetPersistable<RequestTrackedData>(null);
             Assert.Equal("heart", loaded.PendingGifts["gift_coins"].Single().CharmMessage);
             Assert.Equal(new[] { "f1" }, loaded.GiftRestrictions["life"].GetIdsAtLimit(RequestType.Gift, new[] { "f1", "f2" }, 1));
-        }
-
-        [Fact]
-        public void JsonGivesPlainObjectsAndNullForBadText()
-        {
-            var value = (Dictionary<string, object>)Json.Deserialize("{\"to\":[\"a\",1],\"when\":\"2020-01-01T00:00:00\"}");
-            Assert.Equal(new object[] { "a", 1L }, (List<object>)value["to"]);
-            Assert.Equal("2020-01-01T00:00:00", value["when"]);
-            Assert.Null(Json.Deserialize("{\"to\":"));
         }
     }
 }

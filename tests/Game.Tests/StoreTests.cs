@@ -414,13 +414,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHeartsPageOffersTheNextUpgradeUntilTheMaximum()
+        public void TheHeartsPageOffersTheUpgradeTheTunableNamesUntilTheMaximum()
         {
-            StartApp(0);
+            StartApp(0, "{ \"StringProperties\": [ { \"name\": \"heartUpgradeItem[1]\", \"value\": \"heart_8\" } ] }");
             GameObject prefab = StorePrefab();
             Inventory.AddInventory(UpgradeItems.HeartUpgrade, 1);
             StoreDialog store = OpenStore(prefab);
-            Assert.Equal("7 hearts", Cells(Part<StoreHeartsPage>(store, "storeHeartsPage"))[0].ItemTitle.text);
+            Assert.Equal("8 hearts", Cells(Part<StoreHeartsPage>(store, "storeHeartsPage"))[0].ItemTitle.text);
 
             UnityEngine.Object.Destroy(store.gameObject);
             Inventory.AddInventory(UpgradeItems.HeartUpgrade, 2);

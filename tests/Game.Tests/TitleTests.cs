@@ -296,8 +296,9 @@ namespace Game.Tests
             Assert.Null(App.SceneNavigator.CurrentLevel);
         }
 
+        // The store's own pages are built by its Start on the next frame; opening it is what is shown here.
         [Fact]
-        public void HomeMenuShowsNoSocialButtonToAPlayerUnderTheAgeLimit()
+        public void HomeMenuShowsNoSocialButtonUnderTheAgeLimitAndStoreOpensOnTheCoinsTab()
         {
             StartApp();
             AgeCompliance.GetInstance().UserAge = 12;
@@ -309,16 +310,6 @@ namespace Game.Tests
             title.Menu.OnFacebookConnectClick();
             Assert.False(SocialFactory.GetSocialNetworkManager(SocialNetwork.Facebook).IsAuthenticated());
             Assert.Equal(new[] { false, false }, Shown(title.Connect, title.Invite));
-        }
-
-        // The store's own pages are built by its Start on the next frame; opening it is what is shown here.
-        [Fact]
-        public void HomeStoreButtonOpensTheStoreOnTheCoinsTab()
-        {
-            StartApp();
-            TitleScene title = BuildTitle();
-            title.Loader.EnableHomeMenu();
-            EngineLoop.Frame();
 
             title.Menu.OnStoreClick();
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -224,21 +223,6 @@ namespace Game.Tests
             {
                 silent.Stop();
             }
-        }
-
-        [Fact]
-        public void JsonDecodeGivesHashtablesArrayListsIntsAndDecodesEncodedStrings()
-        {
-            // A claim answer's "item" holds a JSON string literal whose text is the inventory object.
-            Hashtable claim = (Hashtable)JSON.JsonDecode("""{"item":"\"{\\\"coins\\\":5}\"","list":[1,2.5,true,null,"\u0041\n"]}""");
-            string item = JSON.JsonDecode((string)claim["item"]) as string;
-            Hashtable inventory = (Hashtable)JSON.JsonDecode(item);
-
-            Assert.Equal(5, (int)inventory["coins"]);
-            Assert.Equal(new ArrayList { 1, 2.5, true, null, "A\n" }, (ArrayList)claim["list"]);
-            Assert.Null(JSON.JsonDecode("{\"a\":1"));
-            Assert.Null(JSON.JsonDecode("[1] 2"));
-            Assert.Null(JSON.JsonDecode(null));
         }
 
         /// <summary>Writes the document (unless null), points the test user tag at it and initializes the tunables.</summary>

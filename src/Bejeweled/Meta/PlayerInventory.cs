@@ -61,7 +61,6 @@ namespace Bejeweled.Meta
             {
                 data.Unlocked.Add(item.Key());
             }
-            // Saved and announced with the new quantity.
             SetQuantity(item, QuantityInInventory(item) + amount);
             return amount;
         }

@@ -6,11 +6,8 @@ namespace LanroNix.EditorExtensions
     /// <summary>In the editor, limits an object field to objects that implement the interface.</summary>
     public class InterfaceEditorAttribute : PropertyAttribute
     {
-        public readonly Type InterfaceType;
-
         public InterfaceEditorAttribute(Type interfaceType)
         {
-            InterfaceType = interfaceType;
         }
     }
 }

@@ -9,7 +9,6 @@ namespace LanroNix.Utilities
     {
         public enum FormatStyle
         {
-            Plain,
             Green
         }
 

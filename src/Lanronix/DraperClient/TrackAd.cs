@@ -4,7 +4,8 @@ namespace LanroNix.DraperClient
 {
 	/// <summary>
 	/// An ad with tracking URLs: each Track call sends one GET to its URL, and an empty URL sends
-	/// nothing. Show, IsLoaded and HasReward forward to the wrapped ad, when there is one.
+	/// nothing. Show, IsLoaded and HasReward forward to the wrapped ad; without one the ad is not
+	/// loaded and has no reward.
 	/// </summary>
 	public class TrackAd : IAd
 	{
