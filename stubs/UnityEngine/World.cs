@@ -20,13 +20,19 @@ namespace UnityEngine
 
         internal static void RefreshSubtree(GameObject go)
         {
+            ForSubtree(go, Refresh);
+        }
+
+        // The object's components, then its children's, depth first, over snapshots.
+        private static void ForSubtree(GameObject go, Action<Component> action)
+        {
             foreach (Component c in go.Components.ToArray())
             {
-                Refresh(c);
+                action(c);
             }
             foreach (Transform child in go.transform.Children.ToArray())
             {
-                RefreshSubtree(child.gameObject);
+                ForSubtree(child.gameObject, action);
             }
         }
 
@@ -188,7 +194,7 @@ namespace UnityEngine
             }
             if (obj is GameObject go)
             {
-                TearDown(go);
+                ForSubtree(go, TearDownComponent);
                 go.transform.DetachFromParent();
                 MarkDestroyed(go);
             }
@@ -201,18 +207,6 @@ namespace UnityEngine
             else if (!(obj is Component))
             {
                 obj.IsDestroyed = true;
-            }
-        }
-
-        private static void TearDown(GameObject go)
-        {
-            foreach (Component c in go.Components.ToArray())
-            {
-                TearDownComponent(c);
-            }
-            foreach (Transform child in go.transform.Children.ToArray())
-            {
-                TearDown(child.gameObject);
             }
         }
 

@@ -47,9 +47,7 @@ namespace Game.Tests
 
         private static RectTransform Rect(string name, Component parent, float width)
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            RectTransform rect = go.AddComponent<RectTransform>();
+            RectTransform rect = SceneBuilder.Child(name, parent).AddComponent<RectTransform>();
             rect.sizeDelta = new Vector2(width, 100f);
             return rect;
         }

@@ -67,9 +67,7 @@ namespace Game.Tests
 
         private static Transform Child(string name, Component parent)
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.transform;
+            return SceneBuilder.Child(name, parent).transform;
         }
 
         private static TextMeshProUGUI Text(string name, Component parent)

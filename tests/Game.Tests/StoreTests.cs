@@ -50,14 +50,6 @@ namespace Game.Tests
             get { return App.LocalPlayer.Profile.GetInventory(); }
         }
 
-        private GameObject Obj(string name, Component parent, bool active = true)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.SetActive(active);
-            return go;
-        }
-
         private static TextMeshProUGUI Text(string name, Component parent)
         {
             return SceneBuilder.Add<TextMeshProUGUI>(name, parent);
@@ -72,22 +64,22 @@ namespace Game.Tests
         {
             T cell = SceneBuilder.Add<T>(name, prefabs);
             cell.ItemIcon = SceneBuilder.Add<Image>("Icon", cell);
-            cell.NormalBackground = Obj("Normal", cell);
-            cell.PromotionBackground = Obj("Promotion", cell, false);
+            cell.NormalBackground = SceneBuilder.Child("Normal", cell);
+            cell.PromotionBackground = SceneBuilder.Child("Promotion", cell, false);
             cell.ItemTitle = Text("Title", cell);
             cell.ItemPrice = Text("Price", cell);
             cell.ItemSlashedPrice = Text("SlashedPrice", cell);
-            cell.InProgressPrefab = Obj("InProgress", prefabs);
+            cell.InProgressPrefab = SceneBuilder.Child("InProgress", prefabs);
             cell.UpsellBadge = SceneBuilder.Add<Image>("Badge", cell);
             cell.UpsellText = Text("UpsellText", cell);
             cell.UpsellConfigurations = new List<StoreCell.UpsellConfiguration>
             {
-                new StoreCell.UpsellConfiguration { upsellType = StoreItem.UpsellType.BestValue, upsellTextID = "StoreUpsellBestValue", upsellBackground = Obj("BestValue", cell, false) },
-                new StoreCell.UpsellConfiguration { upsellType = StoreItem.UpsellType.Sale, upsellBackground = Obj("Sale", cell, false) }
+                new StoreCell.UpsellConfiguration { upsellType = StoreItem.UpsellType.BestValue, upsellTextID = "StoreUpsellBestValue", upsellBackground = SceneBuilder.Child("BestValue", cell, false) },
+                new StoreCell.UpsellConfiguration { upsellType = StoreItem.UpsellType.Sale, upsellBackground = SceneBuilder.Child("Sale", cell, false) }
             };
             cell.ConfirmationDialogPrefab = confirmation;
             cell.BuyButton = SceneBuilder.Add<Button>("Buy", cell);
-            cell.Coin = Obj("Coin", cell);
+            cell.Coin = SceneBuilder.Child("Coin", cell);
             return cell;
         }
 
@@ -103,7 +95,7 @@ namespace Game.Tests
             StoreConfirmationCell cell = SceneBuilder.Add<StoreConfirmationCell>("ConfirmationCell", prefabs);
             cell.Set("_itemImage", SceneBuilder.Add<Image>("Image", cell)).Set("_countText", Text("Count", cell));
             dialog.StoreConfirmationCellPrefab = cell.gameObject;
-            dialog.Set("_cellsTransform", Obj("Cells", dialog).transform);
+            dialog.Set("_cellsTransform", SceneBuilder.Child("Cells", dialog).transform);
             if (effect != null)
             {
                 effect.transform.SetParent(dialog.transform, false);
@@ -127,12 +119,12 @@ namespace Game.Tests
                 .Set("tabPages", new[] { lives.gameObject, coins.gameObject, chests.gameObject });
             store.Set("Currency", InventoryItems.Coins).Set("CloseButton", SceneBuilder.Add<Button>("Close", store))
                 .Set("CoinBalance", Text("Balance", store)).Set("tabContainer", tabs).Set("storePage", coins)
-                .Set("storeChestsPage", chests).Set("storeHeartsPage", lives).Set("inputBlocker", Obj("InputBlocker", store, false));
+                .Set("storeChestsPage", chests).Set("storeHeartsPage", lives).Set("inputBlocker", SceneBuilder.Child("InputBlocker", store, false));
 
             coins.CellGrid = SceneBuilder.Add<GridLayoutGroup>("Grid", coins);
             coins.StoreCellPrefab = Cell<StoreCell>("CoinCell", confirmation).gameObject;
             coins.StoreItems = new[] { Item("coins_1000"), Item("coins_3000") };
-            coins.Set("storeErrorText", Text("Error", coins)).Set("timerText", Text("Timer", coins)).Set("timerTag", Obj("TimerTag", coins))
+            coins.Set("storeErrorText", Text("Error", coins)).Set("timerText", Text("Timer", coins)).Set("timerTag", SceneBuilder.Child("TimerTag", coins))
                 .Set("saleActivationCriteria", new SSTTimerActivationCriterion().Set("startTimeTunable", "saleStart").Set("endTimeTunable", "saleEnd"));
 
             lives.Set("CellGrid", SceneBuilder.Add<GridLayoutGroup>("Grid", lives)).Set("storeErrorText", Text("Error", lives))
@@ -142,19 +134,19 @@ namespace Game.Tests
 
             StoreChestCell chestCell = Cell<StoreChestCell>("ChestCell", confirmation);
             chestCell.emojiInfoText = Text("EmojiInfo", chestCell);
-            chestCell.darkOverlay = Obj("Overlay", chestCell, false);
+            chestCell.darkOverlay = SceneBuilder.Child("Overlay", chestCell, false);
             TreasureChest chest = SceneBuilder.Add<TreasureChest>("TreasureChest", prefabs);
             chest.Set("chestImage", SceneBuilder.Add<Image>("Art", chest)).Set("animator", chest.gameObject.AddComponent<Animator>());
             chestCell.treasureChestPrefab = chest.gameObject;
             CharmPrizeReward reward = SceneBuilder.Add<CharmPrizeReward>("RewardMoment", prefabs);
-            GameObject revealed = Obj("Reward", reward);
-            reward.Set("chestAnchor", Obj("ChestAnchor", reward).transform).Set("reward", revealed).Set("rewardName", Text("Name", revealed.transform));
+            GameObject revealed = SceneBuilder.Child("Reward", reward);
+            reward.Set("chestAnchor", SceneBuilder.Child("ChestAnchor", reward).transform).Set("reward", revealed).Set("rewardName", Text("Name", revealed.transform));
             chestCell.rewardMomentPrefab = reward.gameObject;
             chests.CellGrid = SceneBuilder.Add<GridLayoutGroup>("Grid", chests);
             chests.StoreCellPrefab = chestCell.gameObject;
             chests.StoreItems = new[] { new StoreItem(), new StoreItem(), new StoreItem() };
             chests.Timer = SceneBuilder.Add<DailyTimer>("Timer", chests).Set("timerText", Text("Countdown", chests)).gameObject;
-            chests.storeChestLocked = Obj("Locked", chests, false);
+            chests.storeChestLocked = SceneBuilder.Child("Locked", chests, false);
             chests.Set("ChestUnlockLevel", chestUnlockLevel);
             return store.gameObject;
         }

@@ -86,14 +86,6 @@ namespace Game.Tests
             get { return App.LocalPlayer.Profile.GetInventory(); }
         }
 
-        private static GameObject Obj(string name, Component parent, bool active = true)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.SetActive(active);
-            return go;
-        }
-
         private static Text Label(string name, Component parent)
         {
             return SceneBuilder.Add<Text>(name, parent);
@@ -115,7 +107,7 @@ namespace Game.Tests
             StoreDialog store = SceneBuilder.Add<StoreDialog>("Store", prefabs);
             TabContainer tabs = SceneBuilder.Add<TabContainer>("Tabs", store);
             tabs.Set("tabButtons", new[] { SceneBuilder.Add<Button>("LivesTab", tabs), SceneBuilder.Add<Button>("CoinsTab", tabs), SceneBuilder.Add<Button>("ChestsTab", tabs) })
-                .Set("tabPages", new[] { Obj("Lives", tabs), Obj("Coins", tabs), Obj("Chests", tabs) });
+                .Set("tabPages", new[] { SceneBuilder.Child("Lives", tabs), SceneBuilder.Child("Coins", tabs), SceneBuilder.Child("Chests", tabs) });
             store.Set("tabContainer", tabs);
             return store.gameObject;
         }
@@ -133,16 +125,16 @@ namespace Game.Tests
         {
             ToSAcceptanceDialog terms = SceneBuilder.Add<ToSAcceptanceDialog>("Terms", prefabs);
             terms.NextScene = "Title";
-            terms.ButtonActive = Obj("Continue", terms, false);
-            terms.ButtonInactive = Obj("ContinueGray", terms);
-            terms.LoadingString = Obj("Loading", terms, false);
+            terms.ButtonActive = SceneBuilder.Child("Continue", terms, false);
+            terms.ButtonInactive = SceneBuilder.Child("ContinueGray", terms);
+            terms.LoadingString = SceneBuilder.Child("Loading", terms, false);
             terms.txtUserAge = Label("Age", terms);
             terms.txtDescription = Label("Description", terms);
             terms.txtContinueEnabled = Label("ContinueText", terms);
             terms.txtContinueDisabled = Label("ContinueGrayText", terms);
-            terms.connectionErrorPopUp = Obj("ErrorPopUp", terms, false);
-            terms.buttonTryAgain = Obj("TryAgain", terms, false);
-            terms.buttonTryAgainInactive = Obj("TryAgainGray", terms, false);
+            terms.connectionErrorPopUp = SceneBuilder.Child("ErrorPopUp", terms, false);
+            terms.buttonTryAgain = SceneBuilder.Child("TryAgain", terms, false);
+            terms.buttonTryAgainInactive = SceneBuilder.Child("TryAgainGray", terms, false);
             terms.Set("userAgeSlider", SceneBuilder.Add<Slider>("AgeSlider", terms));
             return terms;
         }
@@ -235,9 +227,9 @@ namespace Game.Tests
             Animator animator = title.Menu.gameObject.AddComponent<Animator>();
             Animator.ClipLengths["Exit"] = 0.5f;
             Animator.Events["Exit"] = "OnExitFinished";
-            title.Connect = Obj("Connect", title.Menu);
-            title.Invite = Obj("Invite", title.Menu);
-            title.Menu.Set("SettingsDialogPrefab", Obj("Settings", prefabs)).Set("Animator", animator).Set("StartButton", title.Start)
+            title.Connect = SceneBuilder.Child("Connect", title.Menu);
+            title.Invite = SceneBuilder.Child("Invite", title.Menu);
+            title.Menu.Set("SettingsDialogPrefab", SceneBuilder.Child("Settings", prefabs)).Set("Animator", animator).Set("StartButton", title.Start)
                 .Set("FacebookConnectButton", title.Connect.AddComponent<Button>()).Set("FacebookConnectObject", title.Connect)
                 .Set("InviteFriendsButton", title.Invite);
             title.Loader = SceneBuilder.Add<HomeMenuLoader>().Set("homeMenu", title.Menu);
@@ -333,9 +325,9 @@ namespace Game.Tests
             cell.Icon = SceneBuilder.Add<Image>("Icon", cell);
             cell.CountText = Label("Count", cell);
             info.GoalsCellPrefab = cell.gameObject;
-            info.LoadingIndicator = Obj("Loading", info, false);
+            info.LoadingIndicator = SceneBuilder.Child("Loading", info, false);
             info.LoadingTipText = Label("Tip", info);
-            info.gameObject.AddComponent<DialogStars>().EarnedStars = new[] { Obj("Star1", info, false), Obj("Star2", info, false), Obj("Star3", info, false) };
+            info.gameObject.AddComponent<DialogStars>().EarnedStars = new[] { SceneBuilder.Child("Star1", info, false), SceneBuilder.Child("Star2", info, false), SceneBuilder.Child("Star3", info, false) };
             return info.gameObject;
         }
 
@@ -383,7 +375,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "LevelLoaded" }, events);
 
             LevelInfoDialog info = ShowLevelInfo(1);
-            GameObject other = dialogs.ShowDialog(Obj("Other", prefabs));
+            GameObject other = dialogs.ShowDialog(SceneBuilder.Child("Other", prefabs));
             info.HandleCancelClickCallback();
             EngineLoop.Frame();
 
@@ -423,11 +415,11 @@ namespace Game.Tests
             pol.costFiveMovesText = Tmp("FiveCost", pol);
             pol.purchaseTenMovesButtonText = Tmp("Ten", pol);
             pol.costTenMovesText = Tmp("TenCost", pol);
-            pol.Set("buttonWithHeart", Obj("WithHeart", pol)).Set("buttonNoHeart", Obj("NoHeart", pol, false))
-                .Set("lossTitleText", Obj("LossTitle", pol)).Set("butterflyLossTitleText", Obj("ButterflyTitle", pol, false))
-                .Set("butterFliesEscapedGraphic", Obj("Butterflies", pol, false)).Set("objectiveWidget", Obj("Objective", pol))
-                .Set("butterflyPoLOfferLocKey", "POL_ButterfliesEscapedOffer").Set("butterflyLossOfferIcon", Obj("MagnetIcon", pol))
-                .Set("eventLossAreYouSureInset", Obj("SureInset", pol)).Set("eventLossAreYouSureTitle", Obj("SureTitle", pol));
+            pol.Set("buttonWithHeart", SceneBuilder.Child("WithHeart", pol)).Set("buttonNoHeart", SceneBuilder.Child("NoHeart", pol, false))
+                .Set("lossTitleText", SceneBuilder.Child("LossTitle", pol)).Set("butterflyLossTitleText", SceneBuilder.Child("ButterflyTitle", pol, false))
+                .Set("butterFliesEscapedGraphic", SceneBuilder.Child("Butterflies", pol, false)).Set("objectiveWidget", SceneBuilder.Child("Objective", pol))
+                .Set("butterflyPoLOfferLocKey", "POL_ButterfliesEscapedOffer").Set("butterflyLossOfferIcon", SceneBuilder.Child("MagnetIcon", pol))
+                .Set("eventLossAreYouSureInset", SceneBuilder.Child("SureInset", pol)).Set("eventLossAreYouSureTitle", SceneBuilder.Child("SureTitle", pol));
             PointOfLossDialog shown = PointOfLossDialog.CreatePointOfLossDialog(pol.gameObject, loss);
             shown.OnDialogClosed = accepted => events.Add("Closed " + accepted);
             EngineLoop.Frame();
@@ -695,10 +687,10 @@ namespace Game.Tests
                 backgrounds = SceneBuilder.Add<LevelBackgroundSelector>("Background", active: false);
                 backgrounds.Set("backgrounds", new List<LevelBackgroundSelector.BackgroundSection>
                 {
-                    new LevelBackgroundSelector.BackgroundSection { prefab = Obj("Meadow", prefabs), minLevel = 0, maxLevel = 0 },
-                    new LevelBackgroundSelector.BackgroundSection { prefab = Obj("Hills", prefabs), minLevel = 1, maxLevel = 0 },
-                    new LevelBackgroundSelector.BackgroundSection { prefab = Obj("Windmill", prefabs), minLevel = 1, maxLevel = 1 },
-                    new LevelBackgroundSelector.BackgroundSection { prefab = Obj("Sea", prefabs), minLevel = 5, maxLevel = 9 }
+                    new LevelBackgroundSelector.BackgroundSection { prefab = SceneBuilder.Child("Meadow", prefabs), minLevel = 0, maxLevel = 0 },
+                    new LevelBackgroundSelector.BackgroundSection { prefab = SceneBuilder.Child("Hills", prefabs), minLevel = 1, maxLevel = 0 },
+                    new LevelBackgroundSelector.BackgroundSection { prefab = SceneBuilder.Child("Windmill", prefabs), minLevel = 1, maxLevel = 1 },
+                    new LevelBackgroundSelector.BackgroundSection { prefab = SceneBuilder.Child("Sea", prefabs), minLevel = 5, maxLevel = 9 }
                 });
                 backgrounds.gameObject.SetActive(true);
             };
@@ -719,8 +711,8 @@ namespace Game.Tests
             StartApp();
             EnterLevel(0);
             PositiveThoughtsInteraction thought = SceneBuilder.Add<PositiveThoughtsInteraction>("PositiveThought", active: false);
-            thought.CatRig = Obj("Cat", thought, false);
-            thought.CrowRig = Obj("Crow", thought, false);
+            thought.CatRig = SceneBuilder.Child("Cat", thought, false);
+            thought.CrowRig = SceneBuilder.Child("Crow", thought, false);
             SceneBuilder.Add<Animator>("CatBody", thought.CatRig.transform);
             SceneBuilder.Add<Animator>("CrowBody", thought.CrowRig.transform);
             thought.Content = SceneBuilder.Add<Animator>("Cloud", thought).gameObject;
@@ -784,10 +776,10 @@ namespace Game.Tests
         {
             GiftboxWidget widget = SceneBuilder.Add<GiftboxWidget>("Giftbox", prefabs);
             Animator boxAnimator = widget.gameObject.AddComponent<Animator>();
-            SceneBuilder.Add<Renderer>("Ribbon", Obj("Lid", widget, false).transform);
+            SceneBuilder.Add<Renderer>("Ribbon", SceneBuilder.Child("Lid", widget, false).transform);
             widget.Set("giftboxAnimator", boxAnimator).Set("sparkles", SceneBuilder.Add<ParticleSystem>("Sparkles", widget));
             RewardMoment reward = SceneBuilder.Add<RewardMoment>("Reward");
-            reward.Set("rewardPrefab", Obj("Coins", prefabs)).Set("particles", SceneBuilder.Add<ParticleSystem>("Burst", reward));
+            reward.Set("rewardPrefab", SceneBuilder.Child("Coins", prefabs)).Set("particles", SceneBuilder.Add<ParticleSystem>("Burst", reward));
             GiftboxController controller = SceneBuilder.Add<GiftboxController>("GiftboxSlot", active: false);
             controller.gameObject.layer = 5;
             controller.Set("rewardMoment", reward).Set("giftboxPrefab", widget.gameObject).Set("animSortingLayerName", "Gifts")
