@@ -130,6 +130,7 @@ public class ServerSideTunablesManager : MonoBehaviour, IValueProvider
 
         // Re-add old injectors to the new object
         _instance.injectionManager = manager;
+        _instance.Initialize();
     }
 
     static string GetSSTURL()

@@ -70,6 +70,9 @@ namespace Game.Tests
             Assert.True(tunables == null);
             Assert.NotSame(tunables, fresh);
             Assert.Same(fresh, ServerSideTunablesManager.Instance);
+            Assert.Equal("x", fresh.GetStringProperty("greeting", "x"));
+            Assert.Equal(0, fresh.GetIntProperty("costPerExtraMove", 0));
+            Assert.False(fresh.HasKey("greeting"));
         }
 
         [Fact]
