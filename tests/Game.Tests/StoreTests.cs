@@ -275,7 +275,8 @@ namespace Game.Tests
         public void BuyingAChestAndAHeartUpgradeWithCoinsSpendsThemAndGrantsTheItems()
         {
             StartApp(700);
-            StoreDialog store = OpenStore(StorePrefab(), showCoinTab: false);
+            GameObject prefab = StorePrefab();
+            StoreDialog store = OpenStore(prefab, showCoinTab: false);
 
             StoreChestCell chestCell = (StoreChestCell)Cells(Part<StoreChestsPage>(store, "storeChestsPage"))[0];
             TreasureChest shownChest = (TreasureChest)chestCell.Get("treasureChest");
@@ -311,6 +312,10 @@ namespace Game.Tests
 
             Click(success.ContinueButton.transform, success.OnContinueButtonClicked);
             Assert.True(store == null);
+
+            store = OpenStore(prefab, showCoinTab: false);
+            Assert.Equal("7 hearts", Cells(Part<StoreHeartsPage>(store, "storeHeartsPage"))[0].ItemTitle.text);
+            Assert.Equal(3, Cells(Part<StoreChestsPage>(store, "storeChestsPage")).Length);
         }
 
         [Fact]
