@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using Bejeweled.Content;
 using Bejeweled.Events;
 using UnityEngine;
@@ -16,6 +17,7 @@ namespace Bejeweled
         public const string LevelScene = "Level";
 
         private string loadedScene;
+        private List<int> enteredLimits;
 
         public event Action OnLevelLoadFailed;
 
@@ -46,6 +48,7 @@ namespace Bejeweled
         {
             LeaveLevel();
             CurrentLevel = level;
+            enteredLimits = level.Limits?.ConvertAll(item => item.Limit.Value);
             loadedScene = null;
             SceneManager.LoadScene(LevelScene);
             StartCoroutine(WaitForLevel(level));
@@ -76,6 +79,11 @@ namespace Bejeweled
         {
             if (CurrentLevel != null)
             {
+                // Moves bought during a play are for that play: the level gets back the limits it was entered with.
+                for (int i = 0; enteredLimits != null && i < enteredLimits.Count; i++)
+                {
+                    CurrentLevel.Limits[i].Limit.Value = enteredLimits[i];
+                }
                 CurrentLevel = null;
                 App.Instance.EventManager.SendEvent(new LevelUnloaded());
             }

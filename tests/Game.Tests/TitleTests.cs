@@ -437,7 +437,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PointOfLossOffersTunedMovesAndBuysThemWithCoins()
+        public void PointOfLossOffersTunedMovesAndBuysThemWithCoinsForThatPlay()
         {
             StartApp("""{ "IntProperties": [ { "name": "costPerExtraMove", "value": 8 } ] }""");
             EnterLevel(0);
@@ -459,6 +459,10 @@ namespace Game.Tests
             Assert.Equal(new[] { "Spent extra_moves_5 POL_OutOfMoves", "Closed True" }, events);
             Assert.Equal(AudioEventList.PLAY_POL_EXTRAMOVES_GAMEPLAYRESUMED, App.SoundManager.LastSoundEvent);
             Assert.True(pol == null);
+
+            App.SceneNavigator.GoToMap();
+            EnterLevel(0);
+            Assert.Equal(20, MoveLimit());
         }
 
         [Fact]
@@ -574,7 +578,6 @@ namespace Game.Tests
             boardGems = new[] { "Red", "Blue", ViewCell.Butterfly };
             EnterLevel(0);
             Inventory.AddInventory(Boost("Hammer"), 2);
-            Inventory.AddInventory(Boost("BonusMoves"), 1);
             UIBoostSelector selector = BoostSelector();
             EngineLoop.Frame();
             EngineLoop.Frame();
