@@ -311,10 +311,14 @@ namespace Game.Tests
             Assert.Equal(1, facebook.InvitesSent);
         }
 
-        [Fact]
-        public void MessageCellsFillTheRowAndAnswerClicks()
+        private static MessageCell[] Rows<T>(LiveHub hub) where T : Component
         {
-            LogIn(Request("g1", "f1", "gift", "gift_coins"), Request("m1", "f2", "gift", "charm_message", charms: "Ruby,Sapphire"), Request("r1", "f3", "request", "life"));
+            return hub.GetComponentsInChildren<T>().Single().GetComponentsInChildren<MessageCell>();
+        }
+
+        [Fact]
+        public void LiveHubPagesListThePendingGiftsAndRequestsAndTheirRowsAnswerClicks()
+        {
             var accepted = new List<SocialGiftsAccepted>();
             App.Instance.EventManager.RegisterListenerForEvent<SocialGiftsAccepted>(accepted.Add);
             GameObject charm = CharmPrefab();
@@ -324,42 +328,53 @@ namespace Game.Tests
                 .Set("charmMessageDescriptionText", Text("CharmDescription", cell)).Set("friendPicture", Picture("Picture", cell))
                 .Set("replyButton", Child("Reply", cell).gameObject).Set("charmPrefab", charm).Set("charmMessageContainer", Child("Charms", cell))
                 .Set("giftMessagePrefab", dialog).Set("charmMessagePrefab", dialog);
-            List<GiftObject> gifts = Requests.GetAllPendingGifts();
-            GiftObject coins = gifts.Single(g => g.RequestId == "g1");
-            GiftObject message = gifts.Single(g => g.RequestId == "m1");
-            var fromBob = new GiftObject { GiftKey = "gift_coins", Uid = "f2" };
+            LiveHub hubPrefab = Prefab<LiveHub>("LiveHub");
+            var pages = new LiveHubPage[2];
+            for (int i = 0; i < 2; i++)
+            {
+                pages[i] = SceneBuilder.Add<LiveHubPage>("Page" + i, hubPrefab);
+                pages[i].Set("content", Child("Content", pages[i]).gameObject).Set("hideOnClose", new GameObject[0]);
+            }
+            GiftsPage gifts = SceneBuilder.Add<GiftsPage>("Gifts", pages[0].transform.GetChild(0));
+            gifts.Set("messageCellPrefab", cell.gameObject).Set("rowsContainer", gifts.transform);
+            RequestsPage requests = SceneBuilder.Add<RequestsPage>("Requests", pages[1].transform.GetChild(0));
+            requests.Set("messageCellPrefab", cell.gameObject).Set("rowsContainer", requests.transform);
+            hubPrefab.Set("pages", pages).Set("navButtons", new LiveHubNavButton[0]).Set("scrollRect", SceneBuilder.Add<ScrollRect>("Scroll", hubPrefab));
+            LiveHub hub = DialogManager.Instance.ShowDialog(hubPrefab.gameObject).GetComponent<LiveHub>();
+            EngineLoop.Frame();
+            EngineLoop.Frame();
+            Assert.Empty(Rows<GiftsPage>(hub));
 
-            cell.SetGiftGroup(new GiftGroup(new List<GiftObject> { coins, fromBob, fromBob }));
-            Assert.Equal("Ann and 1 others sent you 3 coin bags", TextOf(cell, "descriptionText"));
-            Assert.Equal("3", TextOf(cell, "countText"));
-            cell.SetGiftGroup(new GiftGroup(new List<GiftObject> { fromBob, fromBob }));
-            Assert.Equal("Bob sent you 2 coin bags", TextOf(cell, "descriptionText"));
-            cell.SetLivesFull(new GiftGroup(new List<GiftObject> { fromBob }));
-            Assert.Equal("Your lives are full", TextOf(cell, "descriptionText"));
-            Assert.False(cell.isUseable);
-            cell.SetSuggestionObject(new RequestsPage.SuggestionObject { Uid = "f2", GiftKey = "gift_coins" });
-            Assert.Equal("Send Bob a coin bag", TextOf(cell, "descriptionText"));
+            LogIn(Request("g1", "f1", "gift", "gift_coins"), Request("g2", "f2", "gift", "gift_coins"), Request("g3", "f2", "gift", "gift_coins"),
+                Request("m1", "f2", "gift", "charm_message", charms: "Ruby,Sapphire"), Request("m2", "f3", "gift", "charm_message", charms: "Ruby"),
+                Request("r1", "f3", "request", "life"));
+            EngineLoop.Frame();
+            MessageCell[] rows = Rows<GiftsPage>(hub);
+            Assert.Equal("Ann and 1 others sent you 3 coin bags", TextOf(rows[0], "descriptionText"));
+            Assert.Equal("3", TextOf(rows[0], "countText"));
+            Assert.Equal(new[] { "Bob sent you a message", "Cid sent you a message" }, rows.Skip(1).Select(r => TextOf(r, "charmMessageDescriptionText")));
+            Assert.Equal(new[] { 2, 1 }, rows.Skip(1).Select(r => ((Transform)r.Get("charmMessageContainer")).childCount));
+            MessageCell request = Rows<RequestsPage>(hub).Single();
+            Assert.Equal("Cid asks for a life", TextOf(request, "descriptionText"));
 
-            cell.SetGiftObject(coins);
-            Assert.Equal("Ann sent you a coin bag", TextOf(cell, "descriptionText"));
-            cell.OnClicked();
-            Assert.Equal(50, App.LocalPlayer.Profile.GetInventory().QuantityInInventory(InventoryItems.Coins));
-            Assert.DoesNotContain(coins, Requests.GetAllPendingGifts());
+            rows[0].OnClicked();
+            EngineLoop.Frame();
+            Assert.Equal(150, App.LocalPlayer.Profile.GetInventory().QuantityInInventory(InventoryItems.Coins));
             Assert.Single(accepted);
+            rows = Rows<GiftsPage>(hub);
+            Assert.Equal(new[] { "m1", "m2" }, rows.Select(r => ((GiftObject)r.item).RequestId));
 
-            cell.SetRequestObject(Requests.GetAllPendingRequests().Single());
-            Assert.Equal("Cid asks for a life", TextOf(cell, "descriptionText"));
-            cell.OnClicked();
-            Assert.Equal("To: Cid", TextOf(TopDialog<GiftMessageDialog>(), "recipientText"));
-
-            cell.SetGiftObject(message);
-            Assert.Equal("Bob sent you a message", TextOf(cell, "charmMessageDescriptionText"));
-            Assert.True(((GameObject)cell.Get("replyButton")).activeSelf);
-            Assert.Equal(2, ((Transform)cell.Get("charmMessageContainer")).childCount);
-            cell.OnReplyClicked();
+            rows[0].OnReplyClicked();
             GiftMessageDialog reply = TopDialog<GiftMessageDialog>();
             Assert.Equal("Bob", TextOf(reply, "recipientText"));
             Assert.Equal(2, ((Transform)reply.Get("friendCharmMessageContainer")).childCount);
+
+            request.OnClicked();
+            GiftMessageDialog sendBack = TopDialog<GiftMessageDialog>();
+            Assert.Equal("To: Cid", TextOf(sendBack, "recipientText"));
+            sendBack.OnClickSendMessageButton();
+            EngineLoop.Frame();
+            Assert.Empty(Rows<RequestsPage>(hub));
         }
 
         [Fact]

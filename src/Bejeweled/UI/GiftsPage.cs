@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Bejeweled.Events;
 using Lanronix.Facebook;
 using UnityEngine;
@@ -6,7 +8,8 @@ using UnityEngine;
 namespace Bejeweled.UI
 {
     /// <summary>
-    /// The live hub page of received gifts; it tells when the pending gifts have changed.
+    /// The live hub page of received gifts: one row per pending gift key, rebuilt whenever it tells
+    /// that the pending gifts have changed.
     /// </summary>
     public class GiftsPage : MonoBehaviour
     {
@@ -15,8 +18,16 @@ namespace Bejeweled.UI
 
         public event Action hasGiftsChanged;
 
+        /// <summary>The row prefab; it carries a MessageCell.</summary>
+        [SerializeField]
+        private GameObject messageCellPrefab;
+
+        [SerializeField]
+        private Transform rowsContainer;
+
         private FacebookRequestManager requests;
         private EventManager events;
+        private readonly List<GameObject> rows = new List<GameObject>();
 
         private void Awake()
         {
@@ -24,6 +35,12 @@ namespace Bejeweled.UI
             requests.OnDataLoaded += RaiseGiftsChanged;
             events = App.Instance.EventManager;
             events.RegisterListenerForEvent<SocialGiftsAccepted>(OnGiftsAccepted);
+        }
+
+        private void Start()
+        {
+            hasGiftsChanged += BuildRows;
+            BuildRows();
         }
 
         private void OnDestroy()
@@ -46,6 +63,41 @@ namespace Bejeweled.UI
             {
                 hasGiftsChanged();
             }
+        }
+
+        /// <summary>
+        /// Charm messages get a row each; the gifts of any other key share one row.
+        /// </summary>
+        private void BuildRows()
+        {
+            foreach (GameObject row in rows)
+            {
+                Destroy(row);
+            }
+            rows.Clear();
+
+            foreach (IGrouping<string, GiftObject> gifts in requests.GetAllPendingGifts().GroupBy(gift => gift.GiftKey))
+            {
+                if (GiftItems.FromKey(gifts.Key) == GiftItems.CharmMessage || gifts.Count() == 1)
+                {
+                    foreach (GiftObject gift in gifts)
+                    {
+                        AddRow().SetGiftObject(gift);
+                    }
+                }
+                else
+                {
+                    AddRow().SetGiftGroup(new GiftGroup(gifts.ToList()));
+                }
+            }
+        }
+
+        private MessageCell AddRow()
+        {
+            GameObject row = Instantiate(messageCellPrefab);
+            row.transform.SetParent(rowsContainer, false);
+            rows.Add(row);
+            return row.GetComponent<MessageCell>();
         }
     }
 }
