@@ -12,6 +12,9 @@ public class SSTReflectionUtil
 
     static List<Action> revertCalls = new List<Action>();
 
+    // fields of any access: the backing fields of properties are private and prefixed by _
+    const BindingFlags BINDING_FLAGS_ANY_FIELD = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
     static object GetFieldOrProperty(object baseObject, string fieldOrPropertyName)
     {
         //// check if we're using an array or list
@@ -22,7 +25,7 @@ public class SSTReflectionUtil
         }
 
         Type fieldType = baseObject is Type ? baseObject as Type : baseObject.GetType();
-        var fieldInfo = fieldType.GetField(fieldOrPropertyName);
+        var fieldInfo = fieldType.GetField(fieldOrPropertyName, BINDING_FLAGS_ANY_FIELD);
 
         if (fieldInfo != null)
         {
@@ -85,7 +88,7 @@ public class SSTReflectionUtil
         Type objectType = arrayOrList.GetType();
         if (objectType.IsArray)
         {
-            return ((object[]) arrayOrList)[index];
+            return ((Array) arrayOrList).GetValue(index);
         }
         else if (objectType.IsGenericType && objectType.GetGenericTypeDefinition() == typeof (List<>))
         {
@@ -193,9 +196,9 @@ public class SSTReflectionUtil
 
         Func<object> fieldOrPropertyGetter;
         Action revertCall;
-        if (typeOfObjectToModify.GetField(fieldOrPropertyName) != null) // if there's a matching field
+        if (typeOfObjectToModify.GetField(fieldOrPropertyName, BINDING_FLAGS_ANY_FIELD) != null) // if there's a matching field
         {
-            var fieldToSetInfo = typeOfObjectToModify.GetField(fieldOrPropertyName);
+            var fieldToSetInfo = typeOfObjectToModify.GetField(fieldOrPropertyName, BINDING_FLAGS_ANY_FIELD);
             typeToSet = fieldToSetInfo.FieldType;
 
             object originalValue = fieldToSetInfo.GetValue(objectValue);
@@ -299,7 +302,12 @@ public class SSTReflectionUtil
         Type typeOfArrayElement = typeToSet.GetElementType();
         object ultimateArrayObject = null;
 
-        string[] stringValueArrayFromServer = valueProvider.GetStringProperty(key, null).Split(',');
+        string stringValueFromServer = valueProvider.GetStringProperty(key, null);
+        if (String.IsNullOrEmpty(stringValueFromServer))
+        {
+            return; // nothing updated in remote configuration
+        }
+        string[] stringValueArrayFromServer = stringValueFromServer.Split(',');
 
         if (typeOfArrayElement == typeof (string))
         {
@@ -350,6 +358,7 @@ public class SSTReflectionUtil
             else
             {
                 Debug.LogError("Could not construct array of " + typeOfArrayElement.ToString());
+                return;
             }
         }
         setter(ultimateArrayObject);
@@ -420,6 +429,7 @@ public class SSTReflectionUtil
         else
         {
             Debug.LogError("Could not construct list of " + typeOfListElement.ToString());
+            return;
         }
 
         setter(ultimateObject);

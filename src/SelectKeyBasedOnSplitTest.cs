@@ -37,7 +37,10 @@ public class SelectKeyBasedOnSplitTest : IValueProvider, ISSTProvider
     private bool ShouldUseSplitTest(string key)
     {
         bool shouldUseSplitTest = ShouldUseSplitTestDefault;
-        bool.TryParse(_baseProvider.GetStringProperty(key + ShouldUseSplitTestSuffix, ShouldUseSplitTestDefault.ToString()), out shouldUseSplitTest);
+        if (!bool.TryParse(_baseProvider.GetStringProperty(key + ShouldUseSplitTestSuffix, ShouldUseSplitTestDefault.ToString()), out shouldUseSplitTest))
+        {
+            shouldUseSplitTest = ShouldUseSplitTestDefault;
+        }
 
         return shouldUseSplitTest;
     }

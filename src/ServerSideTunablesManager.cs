@@ -129,7 +129,10 @@ public class ServerSideTunablesManager : MonoBehaviour, IValueProvider
         CreateInstance();
 
         // Re-add old injectors to the new object
-        _instance.injectionManager = manager;
+        if (manager != null)
+        {
+            _instance.injectionManager = manager;
+        }
         _instance.Initialize();
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -93,7 +94,10 @@ namespace Game.Tests
             int changes = 0;
             tunables.changed += () => changes++;
 
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             FrameUntil(() => changes == 1);
+            CultureInfo.CurrentCulture = culture;
 
             Assert.Equal(8, target.Lives);
             Assert.Equal(2.5f, target.Speed);
@@ -236,10 +240,8 @@ namespace Game.Tests
                 File.WriteAllText(document, json);
             }
             LocalPlayerSettings.SetTestUserTag(document);
-            ServerSideTunablesManager.Configure("Sprout", "game", "android", "1.0");
-            ServerSideTunablesManager tunables = ServerSideTunablesManager.Instance;
-            tunables.Initialize();
-            return tunables;
+            ServerSideTunablesManager.ReinitializeInstance("Sprout", "game", "android", "1.0");
+            return ServerSideTunablesManager.Instance;
         }
 
         private static void FrameUntil(Func<bool> done)
