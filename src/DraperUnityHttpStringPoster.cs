@@ -59,6 +59,7 @@ public class DraperUnityHttpStringPoster : MonoBehaviour, IHttp
 		WWW www = new WWW(address);
 		yield return www;
 		HandleWWWResult(responseDelegate, www);
+		www.Dispose();
 	}
 
 	IEnumerator UploadStringCoroutine(string address, string body, HttpResponseDelegate responseDelegate, Dictionary<string ,string> headers)
@@ -66,6 +67,7 @@ public class DraperUnityHttpStringPoster : MonoBehaviour, IHttp
 		WWW www = new WWW(address, Encoding.UTF8.GetBytes(body), headers);
 		yield return www;
 		HandleWWWResult(responseDelegate, www);	
+		www.Dispose();
 	}
 
 	IEnumerator UploadStringCoroutine(string address, string body, ITimer timer, HttpResponseDelegate responseDelegate, Dictionary<string ,string> headers)
@@ -76,7 +78,9 @@ public class DraperUnityHttpStringPoster : MonoBehaviour, IHttp
 		{
 			if (timer.TimeoutExceeded())
 			{
-				// When time runs out, dropping the request makes HandleWWWResult report a failure.
+				// When time runs out, the request is released and dropped, so HandleWWWResult
+				// reports a failure.
+				www.Dispose();
 				www = null;
 			}
 			else

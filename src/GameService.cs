@@ -46,10 +46,14 @@ public class GameService
                         var encodedItem = json["item"] as string;
                         var item = JSON.JsonDecode(encodedItem) as string;
                         var itemJson = JSON.JsonDecode(item) as Hashtable;
+                        if (null == itemJson)
+                        {
+                            App.Instance.EventManager.SendEvent<Bejeweled.Events.GameClaimService> (new Bejeweled.Events.GameClaimService (){ Status = Bejeweled.Events.GameClaimService.ClaimResult.MalformedData });
+                            return;
+                        }
 
                         bool inventoryAdded = true;
-                        // The inventory is expected to be a Hashtable. If itemJson is null, the
-                        // foreach throws.
+                        // The inventory is expected to be a Hashtable.
                         foreach (DictionaryEntry entry in itemJson)
                         {
                             // Short-circuit evaluation means that once one item fails, the

@@ -8,17 +8,23 @@ public class ImageAlphaSplitTextureSetter : MonoBehaviour, IMaterialModifier {
 
 	Sprite lastUsedSprite;
 
+	Material materialCopy;
+
 	void Awake() {
 		image = GetComponent<Image>();
 
 		if(image != null) {
 			// The shared material is copied so the alpha-split settings written later affect only
 			// this image.
-			image.material = new Material(image.material);
+			image.material = materialCopy = new Material(image.material);
 		}
 		else {
 			Debug.Log(" -> Object has no image comp ");
 		}
+	}
+
+	void OnDestroy() {
+		Destroy(materialCopy);
 	}
 
 	void SetAlphaTexture (Material baseMaterial) {
@@ -28,6 +34,10 @@ public class ImageAlphaSplitTextureSetter : MonoBehaviour, IMaterialModifier {
 			baseMaterial.SetFloat ("_AlphaSplitEnabled", 1);
 			baseMaterial.SetTexture ("_AlphaTex", alphaTexture);
 		}
+		else {
+			baseMaterial.SetFloat ("_AlphaSplitEnabled", 0);
+			baseMaterial.SetTexture ("_AlphaTex", null);
+		}
 	}
 
 	Texture2D TryFindAlphaSplitTexture() {
@@ -36,7 +46,7 @@ public class ImageAlphaSplitTextureSetter : MonoBehaviour, IMaterialModifier {
 			return null;
 		}
 
-		// Records the sprite read for this pass; a null sprite leaves the material unchanged.
+		// Records the sprite read for this pass; a null sprite has no alpha texture.
 		lastUsedSprite = image.sprite;
 		if(lastUsedSprite == null) {
 			return null;

@@ -92,9 +92,8 @@ public abstract class PromotionButton <T> : MonoBehaviour where T : Promotion, n
                 // The icon is sized to the texture's pixel size.
                 rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, texture.width);
                 rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, texture.height);
-                // The pivot is given in pixels, so the centre is half the width and half the
-                // height.
-                icon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(texture.width / 2f, texture.height / 2f));
+                // The pivot is normalized, so the centre is half the width and half the height.
+                icon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             promotion.ReportEventToMetrics("ButtonLoaded");
         }

@@ -43,7 +43,7 @@ public class PromotionInterstitial : Dialog {
         rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newHeight);
         
 
-        ad.sprite = Sprite.Create(this.promotion.InterstitialTexture, new Rect(0, 0, this.promotion.InterstitialTexture.width, this.promotion.InterstitialTexture.height), new Vector2(this.promotion.InterstitialTexture.width / 2f, this.promotion.InterstitialTexture.height / 2f));
+        ad.sprite = Sprite.Create(this.promotion.InterstitialTexture, new Rect(0, 0, this.promotion.InterstitialTexture.width, this.promotion.InterstitialTexture.height), new Vector2(0.5f, 0.5f));
 
     }
 	

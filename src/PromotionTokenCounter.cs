@@ -27,7 +27,7 @@ public sealed class PromotionTokenCounter : MonoBehaviour {
 
             // check for double stars here, if we just beat a level and 2 stars are awarded, we need to discard the most recent stat event before we display the persisted stat count
             if (metaGame.justWon && metaGame.latestWinStars == 2) {
-                counterValue = counterValue / metaGame.latestWinStars;
+                counterValue = counterValue - 1;
             }
 
             App.Localizer.UpdateTextWithString(counterLabel, counterValue.ToString());

@@ -119,10 +119,13 @@ public class StoreDialog : Dialog
         // Every subscription made in Start is removed here, so static and global events do not
         // keep calling a destroyed dialog.
         DailyTimer.OnTimerComplete -= HandleDailyTimerComplete;
-        App.LocalPlayer.Profile.GetInventory().OnInventoryChanged -= HandleCurrencyOnInventoryChanged;
-        App.Instance.EventManager.UnregisterListenerForEvent<NetworkDataLoaded>(HandleNetworkDataLoadEvent);
+        if (App.LocalPlayer != null)
+        {
+            App.LocalPlayer.Profile.GetInventory().OnInventoryChanged -= HandleCurrencyOnInventoryChanged;
+        }
         if (App.Instance != null && App.Instance.EventManager != null)
         {
+            App.Instance.EventManager.UnregisterListenerForEvent<NetworkDataLoaded>(HandleNetworkDataLoadEvent);
             // This pairs with ScreenVeilEnabled in Start.
             App.Instance.EventManager.SendEvent<ScreenVeilDisabled>();
         }

@@ -70,6 +70,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { false, false }, completed);
                 Assert.False(Opened(ActionUrl));
                 Assert.False(Create(provider, new Hashtable { { "action", ActionUrl } }).IsLoaded);
+                Assert.False(Create(provider, new Hashtable { { "asset", server.Url + "missing.png" } }).IsLoaded);
             }
         }
 
@@ -289,7 +290,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TokenCounterShowsTheStatHalvedAfterATwoStarWinAndMultipliesWithoutStacking()
+        public void TokenCounterDropsTheLatestEventAfterATwoStarWinAndMultipliesWithoutStacking()
         {
             StatDescription tokens = new StatDescription { _Key = "promo_tokens" };
             PromotionTokenCounter.GetPromotionCounterDelegate counter = () => tokens;
@@ -304,11 +305,11 @@ namespace Game.Tests
                 TextMeshProUGUI label = SceneBuilder.Add<TextMeshProUGUI>("Label", tokenCounter);
                 tokenCounter.Set("counterLabel", label);
                 tokenCounter.gameObject.SetActive(true);
-                Assert.Equal("5", label.text);
+                Assert.Equal("9", label.text);
 
                 tokenCounter.ShowMultiplier(3);
                 tokenCounter.ShowMultiplier(3);
-                Assert.Equal("15", label.text);
+                Assert.Equal("27", label.text);
             }
             finally
             {

@@ -153,8 +153,9 @@ namespace Game.Tests
             Assert.Empty(shared.Floats);
 
             image.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            Material plain = setter.GetModifiedMaterial(new Material());
-            Assert.Empty(plain.Textures);
+            Material plain = setter.GetModifiedMaterial(image.material);
+            Assert.Equal(0f, plain.Floats["_AlphaSplitEnabled"]);
+            Assert.Null(plain.Textures["_AlphaTex"]);
         }
 
         [Fact]

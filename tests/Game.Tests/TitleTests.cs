@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Bejeweled;
 using Bejeweled.Common;
 using Bejeweled.Content;
@@ -635,6 +636,10 @@ namespace Game.Tests
             Assert.Equal("Red", board.Cells()[0].Gem);
             Assert.Equal("default", Mode(hammer));
             Assert.Equal(1, Inventory.QuantityInInventory(Boost("Hammer")));
+
+            UnityEngine.Object.Destroy(selector.gameObject);
+            EngineLoop.Frame();
+            Assert.Null(typeof(ViewBoard).GetField("BoostActiveEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
 
         #endregion

@@ -55,6 +55,11 @@ namespace Bejeweled.Ui
             }
         }
 
+        private void OnDestroy()
+        {
+            ViewBoard.BoostActiveEvent -= OnBoostActiveEvent;
+        }
+
         private void OnDisable()
         {
             App.LocalPlayer.Profile.GetInventory().OnInventoryChanged -= HandleOnInventoryChanged;

@@ -68,8 +68,11 @@ namespace LanroNix.DraperClient
 
 		public void CreateAd(Hashtable Payload, Action<IAd> CreateAdCallback)
 		{			
-			// The previous ad is replaced without being released here. Its textures are freed only
-			// by its own Close or by OnDestroy.
+			// A loaded previous ad is released here, as its own Close or OnDestroy would release it.
+			if (CurrentAd.IsLoaded)
+			{
+				CurrentAd.Release();
+			}
 			CurrentAd = new DraperUnityInterstitial(providerHandleActionDelegate, BackgroundColor, CloseButtonTexture, new AppStoreView());
 			StartCoroutine(CurrentAd.LoadCoroutine(Payload, CreateAdCallback));
 
@@ -170,10 +173,13 @@ namespace LanroNix.DraperClient
 					payload = Payload;
 
 					// Waits for the download. The textures are built only afterwards, so IsLoaded
-					// never becomes true before the image exists.
+					// never becomes true before the image exists, nor when the download failed.
 					yield return adImage.Load(Payload["asset"] as string);				
-					CreateUITextures();
-					IsLoaded = true;
+					if (adImage.IsLoaded())
+					{
+						CreateUITextures();
+						IsLoaded = true;
+					}
 				}
 				else
 				{
