@@ -49,6 +49,10 @@ public class CharmWidget : MonoBehaviour
     /// </summary>
     private static readonly Dictionary<CharmDescription, int> charmDataUsageCounters = new Dictionary<CharmDescription, int>();
     private static readonly Dictionary<CharmDescription, bool> soundBanksLoaded = new Dictionary<CharmDescription, bool>();
+    /// <summary>
+    /// The bank loaded for each description, whichever widget loaded it.
+    /// </summary>
+    private static readonly Dictionary<CharmDescription, TextAsset> soundBankAssets = new Dictionary<CharmDescription, TextAsset>();
     private static readonly Dictionary<string, float> allCharmProgress = new Dictionary<string, float>();
 
     public static event Action OnAllCharmsDownloadComplete;
@@ -192,6 +196,7 @@ public class CharmWidget : MonoBehaviour
             {
                 placeholderGraphic.SetActive(false);
             }
+            CancelLoadingCharm();
             ClearCharm();
             return;
         }
@@ -241,7 +246,8 @@ public class CharmWidget : MonoBehaviour
     }
 
     /// <summary>
-    /// The in-flight count drops on every response, including failed or non-GameObject ones.
+    /// The in-flight count drops on every response, including failed or non-GameObject ones; those
+    /// also end the load, so a later cancel does not release it again.
     /// </summary>
     void OnCharmAssetLoaded(string receivedConceptID, UnityEngine.Object charmResource)
     {
@@ -250,14 +256,16 @@ public class CharmWidget : MonoBehaviour
         if (charmResource == null)
         {
             charmsAssetRequestsFailed += 1;
+            DecrementUsageCounter(loadingCharmDesc);
+            loadingCharmDesc = null;
             return;
         }
 
         GameObject loadedCharm = charmResource as GameObject;
-        // A non-GameObject asset leaves loadingCharmDesc set, so a later cancel will still release
-        // its count.
         if (loadedCharm == null)
         {
+            DecrementUsageCounter(loadingCharmDesc);
+            loadingCharmDesc = null;
             return;
         }
         
@@ -296,6 +304,7 @@ public class CharmWidget : MonoBehaviour
                 audioAsset = audioRef.audioAsset;
                 SoundManager.GetSoundBankManager().LoadSoundBankFromAssetBundle(audioAsset);
                 soundBanksLoaded[CharmDesc] = true;
+                soundBankAssets[CharmDesc] = audioAsset;
             }
         }
 
@@ -327,9 +336,9 @@ public class CharmWidget : MonoBehaviour
 
             if (GetCharmUsageCounter(charmDesc) == 0)
             {
-                if (audioAsset != null)
+                if (GetSoundBanksLoaded(charmDesc))
                 {
-                    SoundManager.GetSoundBankManager().UnloadSoundBankFromAssetBundle(audioAsset);
+                    SoundManager.GetSoundBankManager().UnloadSoundBankFromAssetBundle(soundBankAssets[charmDesc]);
 
                     soundBanksLoaded[charmDesc] = false;
                 }

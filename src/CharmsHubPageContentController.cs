@@ -27,6 +27,7 @@ public class CharmsHubPageContentController : MonoBehaviour
 
     private void OnDestroy()
     {
+        liveHubPage.OnActivate -= OnHubPageActivate;
         if (facebook != null)
         {
             facebook.OnSocialNetworkProfilePictureLoaded -= HandleOnSocialNetworkProfilePictureLoaded;

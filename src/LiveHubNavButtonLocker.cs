@@ -29,11 +29,14 @@ public class LiveHubNavButtonLocker : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unity calls OnEnable, not OnEnabled, so this method only runs if something calls it by name.
+	/// The first enable comes before Start, which makes the first update.
 	/// </summary>
-	private void OnEnabled()
+	private void OnEnable()
 	{
-		this.UpdateLockedState ();
+		if (this.lockCheckers != null)
+		{
+			this.UpdateLockedState ();
+		}
 	}
 
 	#endregion

@@ -105,6 +105,9 @@ public class MessageCell : MonoBehaviour
 				this.replyButton.SetActive (false);
 			}
 
+			this.iconImage.gameObject.SetActive (true);
+			this.descriptionText.gameObject.SetActive (true);
+			this.charmMessageDescriptionText.gameObject.SetActive (false);
 			this.iconImage.sprite = giftDescription.SupplementalSprite;
 		}
 
@@ -132,10 +135,14 @@ public class MessageCell : MonoBehaviour
 
         localizer.UpdateTextWithLocalizedString(this.charmMessageDescriptionText, charmMessageKey, replacementStrings);
 
-        // Each charm entry becomes its own CharmWidget. Existing children are not removed, so
-        // calling this again on a reused cell adds more widgets.
+        // Each charm entry becomes its own CharmWidget. The widgets of a previous call on a reused
+        // cell are removed first.
         if (this.charmPrefab != null && this.charmMessageContainer != null)
         {
+            foreach (Transform child in this.charmMessageContainer)
+            {
+                Destroy(child.gameObject);
+            }
             charmMessage = giftObject.GetCharmMessage();
             if (charmMessage != null)
             {
@@ -165,6 +172,9 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (giftGroup.GiftKey);
 
+		this.iconImage.gameObject.SetActive (true);
+		this.descriptionText.gameObject.SetActive (true);
+		this.charmMessageDescriptionText.gameObject.SetActive (false);
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = true;
@@ -226,6 +236,9 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (giftGroup.GiftKey);
 
+		this.iconImage.gameObject.SetActive (true);
+		this.descriptionText.gameObject.SetActive (true);
+		this.charmMessageDescriptionText.gameObject.SetActive (false);
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = true;
@@ -244,8 +257,12 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (requestObject.GiftKey);
 
-		// Unlike SetGiftObject, the two description texts are not switched here, so the charm text
-		// keeps whatever a previous call left.
+		// Only the description text is written here, so it is shown and the charm text hidden.
+		this.descriptionText.gameObject.SetActive (true);
+		this.charmMessageDescriptionText.gameObject.SetActive (false);
+		// The reply dialog shows the charms that came with the request.
+		charmMessage = string.IsNullOrEmpty (requestObject.CharmMessage) ? new List<string> () : new List<string> (requestObject.CharmMessage.Split (','));
+
 		if (giftDescription == GiftItems.CharmMessage)
 		{
 			this.iconImage.gameObject.SetActive (false);
@@ -257,6 +274,7 @@ public class MessageCell : MonoBehaviour
 		}
 		else
 		{
+			this.iconImage.gameObject.SetActive (true);
 			this.iconImage.sprite = giftDescription.SupplementalSprite;
 			if (this.replyButton != null) 
 			{
@@ -288,6 +306,9 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (suggestionObject.GiftKey);
 
+		this.iconImage.gameObject.SetActive (true);
+		this.descriptionText.gameObject.SetActive (true);
+		this.charmMessageDescriptionText.gameObject.SetActive (false);
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = false;

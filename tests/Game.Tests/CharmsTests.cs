@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Bejeweled;
 using Bejeweled.Bundles;
 using Bejeweled.Events;
@@ -293,6 +294,20 @@ namespace Game.Tests
             first.SetCharm("Ruby");
             Assert.Null(first.CharmDesc);
             Assert.Null(first.Get("charmObject"));
+        }
+
+        [Fact]
+        public void TheSoundBankIsUnloadedWithTheCharmsLastWidgetWhicheverLoadedIt()
+        {
+            AssetBundleManager.Instance.LoadAsset<GameObject>("Charm_Frown", (id, asset) => ((GameObject)asset).AddComponent<LanroNix.Audio.AudioAssetReference>().audioAsset = new TextAsset("bank"));
+            CharmWidget first = Widget("First"), second = Widget("Second");
+            first.SetCharm("Frown");
+            second.SetCharm("Frown");
+            first.ClearCharm();
+            second.ClearCharm();
+
+            var banks = (Dictionary<CharmDescription, bool>)typeof(CharmWidget).GetField("soundBanksLoaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.False(banks[CharmList.GetCharmDescription("Frown")]);
         }
 
         [Fact]

@@ -369,6 +369,18 @@ namespace Game.Tests
             Assert.Equal("Bob", TextOf(reply, "recipientText"));
             Assert.Equal(2, ((Transform)reply.Get("friendCharmMessageContainer")).childCount);
 
+            // A reused cell: a charm request after a charm gift, then a plain gift.
+            MessageCell reused = rows[1];
+            Func<bool[]> shown = () => new[] { "iconImage", "descriptionText", "charmMessageDescriptionText" }.Select(f => ((Component)reused.Get(f)).gameObject.activeSelf).ToArray();
+            reused.SetRequestObject(new RequestObject { Uid = "f1", GiftKey = "charm_message" });
+            Assert.Equal(new[] { false, true, false }, shown());
+            reused.OnReplyClicked();
+            Assert.Equal(0, ((Transform)TopDialog<GiftMessageDialog>().Get("friendCharmMessageContainer")).childCount);
+            reused.SetGiftObject(new GiftObject { Uid = "f1", GiftKey = "gift_coins" });
+            EngineLoop.Frame();
+            Assert.Equal(new[] { true, true, false }, shown());
+            Assert.Equal(0, ((Transform)reused.Get("charmMessageContainer")).childCount);
+
             request.OnClicked();
             GiftMessageDialog sendBack = TopDialog<GiftMessageDialog>();
             Assert.Equal("To: Cid", TextOf(sendBack, "recipientText"));

@@ -405,9 +405,10 @@ namespace Lanronix.Facebook
         {
             if (HandleGiftInProgress(title, message, giftDescription, fbids, requestType, charmMessage, applyRestrictions, queueRequest)) return;
 
-            // If we have null gift description, or fbids, just exit.
+            // If we have null gift description, or fbids, just exit, and go on with the queue.
             if (giftDescription == null || fbids == null || fbids.Length == 0)
             {
+                ProcessGiftQueue();
                 return;
             }
 
@@ -421,6 +422,7 @@ namespace Lanronix.Facebook
             _cachedFbids = fbids;
             _cachedRequestType = requestType;
 		    _cachedCharmMessage = charmMessage;
+            _cachedApplyRestrictions = applyRestrictions;
 
             if (applyRestrictions)
             {
@@ -438,11 +440,12 @@ namespace Lanronix.Facebook
                     case GiftDescription.GiftRestrictionType.Custom:
                         {
                             // Custom gifts decide for themselves. A false result stops the send
-                            // and reports Restricted, with nothing recorded.
+                            // and reports Restricted, with nothing recorded; the queue goes on.
                             giftDescription.Execute();
                             if (!giftDescription.MethodResult)
                             {
                                 if (OnRequestSent != null) OnRequestSent(false, RequestErrorType.Restricted, null);
+                                ProcessGiftQueue();
                                 return;
                             }
                             break;
@@ -499,7 +502,7 @@ namespace Lanronix.Facebook
             {
                 // Some recipients may have not received the gift request. Filter these out.
                 var nonRecipients = FilterNonRecipientGiftRequests(result.recipients);
-                if (nonRecipients.Length != 0)
+                if (nonRecipients.Length != 0 && _cachedApplyRestrictions)
                 {
                     // Takes the limit entries made before the dialog back out for friends the
                     // dialog did not reach.
@@ -516,8 +519,12 @@ namespace Lanronix.Facebook
             }
             else
             {
-                // On failure or cancel, every limit entry recorded for this send is taken back.
-                RemoveGiftRequests(_cachedGiftDescription, _cachedFbids, _cachedRequestType);
+                // On failure or cancel, every limit entry recorded for this send is taken back; a
+                // send without restrictions recorded none.
+                if (_cachedApplyRestrictions)
+                {
+                    RemoveGiftRequests(_cachedGiftDescription, _cachedFbids, _cachedRequestType);
+                }
                 if (_cachedGiftDescription == GiftItems.Life && _cachedRequestType == RequestType.Ask)
                 {
                     // A failed ask for lives sets SetAskForLives(true) again.
@@ -712,6 +719,7 @@ namespace Lanronix.Facebook
         private string[] _cachedFbids = null;
         private string _cachedCharmMessage = null;
         private RequestType _cachedRequestType = RequestType.None;
+        private bool _cachedApplyRestrictions = true;
         private bool _giftInProgress = false;
     }
 }
