@@ -105,9 +105,7 @@ public class MessageCell : MonoBehaviour
 				this.replyButton.SetActive (false);
 			}
 
-			this.iconImage.gameObject.SetActive (true);
-			this.descriptionText.gameObject.SetActive (true);
-			this.charmMessageDescriptionText.gameObject.SetActive (false);
+			ShowItemRow ();
 			this.iconImage.sprite = giftDescription.SupplementalSprite;
 		}
 
@@ -172,9 +170,7 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (giftGroup.GiftKey);
 
-		this.iconImage.gameObject.SetActive (true);
-		this.descriptionText.gameObject.SetActive (true);
-		this.charmMessageDescriptionText.gameObject.SetActive (false);
+		ShowItemRow ();
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = true;
@@ -236,9 +232,7 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (giftGroup.GiftKey);
 
-		this.iconImage.gameObject.SetActive (true);
-		this.descriptionText.gameObject.SetActive (true);
-		this.charmMessageDescriptionText.gameObject.SetActive (false);
+		ShowItemRow ();
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = true;
@@ -258,8 +252,7 @@ public class MessageCell : MonoBehaviour
 		GiftDescription giftDescription = GiftItems.FromKey (requestObject.GiftKey);
 
 		// Only the description text is written here, so it is shown and the charm text hidden.
-		this.descriptionText.gameObject.SetActive (true);
-		this.charmMessageDescriptionText.gameObject.SetActive (false);
+		ShowItemRow ();
 		// The reply dialog shows the charms that came with the request.
 		charmMessage = string.IsNullOrEmpty (requestObject.CharmMessage) ? new List<string> () : new List<string> (requestObject.CharmMessage.Split (','));
 
@@ -274,7 +267,6 @@ public class MessageCell : MonoBehaviour
 		}
 		else
 		{
-			this.iconImage.gameObject.SetActive (true);
 			this.iconImage.sprite = giftDescription.SupplementalSprite;
 			if (this.replyButton != null) 
 			{
@@ -306,9 +298,7 @@ public class MessageCell : MonoBehaviour
 
 		GiftDescription giftDescription = GiftItems.FromKey (suggestionObject.GiftKey);
 
-		this.iconImage.gameObject.SetActive (true);
-		this.descriptionText.gameObject.SetActive (true);
-		this.charmMessageDescriptionText.gameObject.SetActive (false);
+		ShowItemRow ();
 		this.iconImage.sprite = giftDescription.SupplementalSprite;
 
 		this.countText.enabled = false;
@@ -325,6 +315,17 @@ public class MessageCell : MonoBehaviour
 
         localizer.UpdateTextWithLocalizedString(this.descriptionText, "MessageCellDescriptionTextSendGiftSuggestion", replacementStrings);
     }
+
+	/// <summary>
+	/// A reused cell may have shown a charm message: the item icon and description come back and
+	/// the charm text is hidden.
+	/// </summary>
+	private void ShowItemRow()
+	{
+		this.iconImage.gameObject.SetActive (true);
+		this.descriptionText.gameObject.SetActive (true);
+		this.charmMessageDescriptionText.gameObject.SetActive (false);
+	}
 
 	/// <summary>
 	/// Gifts are accepted by marking them read; requests and suggestions open a dialog for sending
