@@ -57,13 +57,13 @@ namespace Bejeweled.Persistence
                 //We do not already have the DataStore of this type, so create it
 
                 //Create a blank version
-                T temp = Activator.CreateInstance<T>();
+                T persistable = Activator.CreateInstance<T>();
                 for (int i = 0; i < _storages.Count; i++)
                 {
                     //Trigger any necessary methods
-                    temp = _storages[i].HandleNewPersistableCreated(temp);
+                    persistable = _storages[i].HandleNewPersistableCreated(persistable);
                 }
-                _persistables[ T_Type ] = temp;
+                _persistables[ T_Type ] = persistable;
             }
 
             RegisterConsumer<T>(consumer);
