@@ -98,12 +98,11 @@ namespace Bejeweled.Persistence
             _persistables[type] = persistable;
             if (persistableConsumers.ContainsKey(type))
             {
-                IPersistable currentPersistable = _persistables[type];
                 List<IPersistableConsumer> consumers = persistableConsumers[type];
                 int len = consumers.Count;
                 for (int i = 0; i < len; i++)
                 {
-                    consumers[i].OnNetworkDataLoaded(type, currentPersistable);
+                    consumers[i].OnNetworkDataLoaded(type, persistable);
                 }
             }
         }
