@@ -91,8 +91,7 @@ public class ConstellationController : MonoBehaviour
             {
                 // The total time is split evenly across the stars, e.g. 2s for 4 stars gives 0.5s
                 // each.
-                var star = fillTime / starsLeftToFill;
-                fillTimes.Add(star);
+                fillTimes.Add(fillTime / starsLeftToFill);
             }
         }
     }
