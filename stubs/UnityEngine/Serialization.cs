@@ -64,7 +64,7 @@ namespace UnityEngine
                 case GameObject go:
                     return CloneHierarchy(go);
                 case Component component:
-                    GameObject copy = CloneHierarchy(component.gameObject, out Dictionary<object, object> map);
+                    CloneHierarchy(component.gameObject, out Dictionary<object, object> map);
                     return (Object)map[component];
                 case null:
                     throw new ArgumentException("The Object you want to instantiate is null.");
