@@ -13,9 +13,7 @@ public class AdvertisingSupport {
 			if ((trackInstallUrl != null) && DraperAdvertisingTrackingEnabled()) {
 				var idfa = DraperAdvertisingIdentifier();
 
-				string formattedInstallUrl = trackInstallUrl.Replace("{idfa}", idfa);
-
-				return formattedInstallUrl;
+				return trackInstallUrl.Replace("{idfa}", idfa);
 			}
 			return null;
 		}

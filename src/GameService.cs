@@ -87,7 +87,6 @@ public class GameService
     {
         var item = GenericContentMap<InventoryItems, InventoryItemList, InventoryItem>.FromKey(key);
         // A return value of zero from AddInventory counts as failure.
-        bool ret = playerInventory.AddInventory(item, amount) != 0;
-        return ret;
+        return playerInventory.AddInventory(item, amount) != 0;
     }
 }

@@ -15,13 +15,11 @@ public class ItemCount
     public static ItemCount FromString(string itemCountString)
     {
         var splitPair = itemCountString.Split(':');
-        var ic = new ItemCount
+        return new ItemCount
         {
             item = InventoryItem.FromString(splitPair[0].Trim()),
             count = int.Parse(splitPair[1].Trim()),
         };
-
-        return ic;
 
     }
 

@@ -34,8 +34,7 @@ public sealed class PromotionTokenCounter : MonoBehaviour {
         }
 
         if (GetPromotionIcon != null && counterImage != null) {
-            Sprite promotionItem = GetPromotionIcon();
-            counterImage.sprite = promotionItem;
+            counterImage.sprite = GetPromotionIcon();
         }
     }
 

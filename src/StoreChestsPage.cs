@@ -41,8 +41,7 @@ public class StoreChestsPage : MonoBehaviour
         // Every refresh destroys and rebuilds all cells.
         for (int i = 0; i < allStoreItems.Count; ++i)
         {
-            GameObject go = allStoreItems[i];
-            Destroy(go);
+            Destroy(allStoreItems[i]);
         }
         allStoreItems.Clear();
         if (unlockChests)

@@ -17,8 +17,7 @@ public class StoreConfirmationCell : MonoBehaviour
     /// </summary>
     public void Initialize(IIconItem iconItem, int count)
     {
-        Sprite icon = iconItem.GetIcon();
-        _itemImage.sprite = icon;
+        _itemImage.sprite = iconItem.GetIcon();
 
         if (iconItem is ITemporalItem)
         {

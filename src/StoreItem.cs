@@ -52,12 +52,11 @@ public class StoreItem
             storeItemString = storeItemString.Replace("*", string.Empty);
         }
 
-        StoreItem storeItem = new StoreItem
+        return new StoreItem
         {
             upsellType = upsellType,
             offer = OfferDescription.FromOfferKey(storeItemString),
         };
-        return storeItem;
     }
 
      /**
