@@ -189,7 +189,7 @@ public class PointOfLossDialog : MonoBehaviour {
         // Every ExtraMoves item in the inventory goes onto the move limit and is then spent, so
         // the inventory count drops back to zero.
         if (lossDescription.FriendlyName == LossDescriptions.OutOfMoves.FriendlyName || lossDescription.FriendlyName == LossDescriptions.ButterfliesEscaped.FriendlyName) {
-            IPlayerInventory inventory = (IPlayerInventory)App.LocalPlayer.Profile.GetInventory();
+            IPlayerInventory inventory = App.LocalPlayer.Profile.GetInventory();
             int moves = inventory.QuantityInInventory(InventoryItems.ExtraMoves);
             AddMoves(moves);
             inventory.SpendInventory(InventoryItems.ExtraMoves, moves, null);

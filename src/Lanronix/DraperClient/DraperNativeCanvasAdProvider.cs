@@ -61,7 +61,7 @@ namespace LanroNix.DraperClient
 
 		public void CreateAd(Hashtable Payload, Action<IAd> CreateAdCallback)
 		{
-			var CurrentAdGO = Instantiate(AdPrefab) as GameObject;
+			var CurrentAdGO = Instantiate(AdPrefab);
 			CurrentAdGO.gameObject.transform.SetParent(transform, false);
 
 			// The previous ad's GameObject and texture are destroyed before it is replaced, so
