@@ -59,8 +59,8 @@ public class StoreChestCell : StoreCell
 
         // The icon image is emptied; the chest prefab parented under it supplies the visual.
         ItemIcon.fillAmount = 0;
-        var chestPrefab = Instantiate(treasureChestPrefab);
-        treasureChest = chestPrefab.GetComponent<TreasureChest>();
+        var chestObject = Instantiate(treasureChestPrefab);
+        treasureChest = chestObject.GetComponent<TreasureChest>();
         treasureChest.Initialize(chestInstance, ItemIcon.transform, null);
     }
 

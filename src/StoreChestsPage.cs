@@ -92,17 +92,17 @@ public class StoreChestsPage : MonoBehaviour
     /// and no tunable gives "chest_red_1_base". The string is saved so it is reused later the same
     /// day.
     /// </summary>
-    string BuildChestFromScratch(int i)
+    string BuildChestFromScratch(int slot)
     {
         CharmColor color = CharmColorList.instance.GetRandomCharmColor();
-        string chestUpgradeRates = ServerSideTunablesManager.Instance.GetStringProperty("chestStoreItem[" + i + "]", null);
+        string chestUpgradeRates = ServerSideTunablesManager.Instance.GetStringProperty("chestStoreItem[" + slot + "]", null);
         if(chestUpgradeRates == null)
         {
             chestUpgradeRates = "base";
         }
         string chestDescriptionString = "chest_" + color.name.ToLower()
-                  + "_" + i + "_" + chestUpgradeRates;
-        StoreChestManager.instance.SetOfferString(i, chestDescriptionString);
+                  + "_" + slot + "_" + chestUpgradeRates;
+        StoreChestManager.instance.SetOfferString(slot, chestDescriptionString);
         return chestDescriptionString;
     }
 

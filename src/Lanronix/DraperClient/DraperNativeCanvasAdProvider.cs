@@ -61,8 +61,8 @@ namespace LanroNix.DraperClient
 
 		public void CreateAd(Hashtable Payload, Action<IAd> CreateAdCallback)
 		{
-			var CurrentAdGO = Instantiate(AdPrefab);
-			CurrentAdGO.gameObject.transform.SetParent(transform, false);
+			var adObject = Instantiate(AdPrefab);
+			adObject.gameObject.transform.SetParent(transform, false);
 
 			// The previous ad's GameObject and texture are destroyed before it is replaced, so
 			// only one instance stays alive.
@@ -72,7 +72,7 @@ namespace LanroNix.DraperClient
 			}
 
 			// Returns null if the prefab lacks the component, and Init would then throw.
-			CurrentAd = CurrentAdGO.GetComponent<DraperUnityCanvasInterstitial>();
+			CurrentAd = adObject.GetComponent<DraperUnityCanvasInterstitial>();
 
 			CurrentAd.Init(providerHandleActionDelegate, BackgroundColor, CloseButton, new AppStoreView());
 			StartCoroutine(CurrentAd.LoadCoroutine(Payload, CreateAdCallback));						
