@@ -85,7 +85,7 @@ public class GameService
 
     private bool AddRewardToInventory(string key, int amount)
     {
-        var item = GenericContentMap<InventoryItems, InventoryItemList, InventoryItem>.FromKey(key);
+        var item = InventoryItems.FromKey(key);
         // A return value of zero from AddInventory counts as failure.
         return playerInventory.AddInventory(item, amount) != 0;
     }

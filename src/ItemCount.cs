@@ -20,7 +20,6 @@ public class ItemCount
             item = InventoryItem.FromString(splitPair[0].Trim()),
             count = int.Parse(splitPair[1].Trim()),
         };
-
     }
 
     /// <summary>
