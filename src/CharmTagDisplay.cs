@@ -96,7 +96,7 @@ public class CharmTagDisplay : MonoBehaviour
         for (int i = 0; i < numCharms; i++)
         {
             // Create and add Charm widget
-            GameObject charmObject = Instantiate(charmPrefab) as GameObject;
+            GameObject charmObject = Instantiate(charmPrefab);
             CharmWidget charmWidget = charmObject.GetComponent<CharmWidget>();
 
             // Passing false keeps the prefab's local layout instead of preserving its world

@@ -282,7 +282,7 @@ public class CharmWidget : MonoBehaviour
 
         try
         {
-            charmObject = Instantiate(loadedCharm) as GameObject;
+            charmObject = Instantiate(loadedCharm);
             charmObject.transform.SetParent(transform, false);
         }
         catch (Exception)
@@ -450,7 +450,7 @@ public class CharmWidget : MonoBehaviour
 
     public static CharmWidget CreateCharmWidget(GameObject charmPrefab, CharmDescription charm, Transform parent)
     {
-        GameObject widgetObj = Instantiate(charmPrefab) as GameObject;
+        GameObject widgetObj = Instantiate(charmPrefab);
         widgetObj.transform.SetParent(parent, false);
 
         CharmWidget widget = widgetObj.GetComponent<CharmWidget>();
