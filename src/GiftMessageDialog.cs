@@ -192,7 +192,7 @@ public sealed class GiftMessageDialog : Dialog {
 
         // The icon is hidden when the gift request is not allowed; sending is not blocked here.
         if(giftAllowed) {
-            var giftDesc = Bejeweled.Content.GenericContentMap<Bejeweled.GiftItems, Bejeweled.Content.GiftItemList, Bejeweled.Content.GiftDescription>.FromKey(giftKey);
+            var giftDesc = Bejeweled.GiftItems.FromKey(giftKey);
             giftIcon.sprite = giftDesc.SupplementalSprite;
             giftIcon.enabled = true;
         }

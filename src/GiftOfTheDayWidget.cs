@@ -34,7 +34,7 @@ public class GiftOfTheDayWidget : MonoBehaviour {
             giftToday,
             uid);
         if(giftAllowed) {
-            var giftDescription = Bejeweled.Content.GenericContentMap<Bejeweled.GiftItems, Bejeweled.Content.GiftItemList, Bejeweled.Content.GiftDescription>.FromKey(giftToday);
+            var giftDescription = Bejeweled.GiftItems.FromKey(giftToday);
             giftIcon.sprite = giftDescription.SupplementalSprite;
             giftIcon.enabled = true;
         }
