@@ -48,10 +48,10 @@ public class CategoryIcon : MonoBehaviour
 	public void OnClick()
 	{
 		// A new event object is sent per click, so listeners never share state between clicks.
-		CharmCategoryClicked category = new CharmCategoryClicked();
-		category.category = categoryDescription;
+		CharmCategoryClicked eventData = new CharmCategoryClicked();
+		eventData.category = categoryDescription;
 
-		App.Instance.EventManager.SendEvent<CharmCategoryClicked>(category);
+		App.Instance.EventManager.SendEvent<CharmCategoryClicked>(eventData);
 	}
 
 	/// <summary>

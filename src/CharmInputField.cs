@@ -56,11 +56,11 @@ public class CharmInputField : MonoBehaviour
 	/// Triggered whenever a charm widget is clicked. This fires a charm clicked event and
 	/// = pulls the charm data of the charm widget that was clicked so we can add it to the display grid
 	/// </summary>
-	/// <param name="charm">The charm event data from the charm widget clicked</param>
-	private void OnCharmClicked(CharmClicked charm)
+	/// <param name="eventData">The charm event data from the charm widget clicked</param>
+	private void OnCharmClicked(CharmClicked eventData)
 	{
 		// A null event or a null description is stored as a space entry.
-		AddCharm(charm == null ? null : charm.description);
+		AddCharm(eventData == null ? null : eventData.description);
 	}
 
 	/// <summary>

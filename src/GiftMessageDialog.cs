@@ -62,9 +62,9 @@ public sealed class GiftMessageDialog : Dialog {
     }
 
     public void OnClickMessageBox() {
-        GameObject obj = DialogManager.Instance.ShowDialog(keyboardPrefab, null);
-        CharmKeyboard cm = obj.GetComponent<CharmKeyboard>();
-        cm.SetKeyboardClosedCallback(OnKeyboardClosed);
+        GameObject keyboardObject = DialogManager.Instance.ShowDialog(keyboardPrefab, null);
+        CharmKeyboard keyboard = keyboardObject.GetComponent<CharmKeyboard>();
+        keyboard.SetKeyboardClosedCallback(OnKeyboardClosed);
     }
 
     // This is how we persist a friends charm message on the dialog

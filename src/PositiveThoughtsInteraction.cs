@@ -164,8 +164,8 @@ public class PositiveThoughtsInteraction : MonoBehaviour {
 
 	public void ReleaseState () {
 		//Rig
-		foreach (Animator animators in CharacterAnimators) {
-			animators.SetTrigger ("release");
+		foreach (Animator animator in CharacterAnimators) {
+			animator.SetTrigger ("release");
 		}
 
 		//Message

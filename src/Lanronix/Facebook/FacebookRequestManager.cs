@@ -61,9 +61,9 @@ namespace Lanronix.Facebook
                 // shares this one instance.
                 if (_instance == null)
                 {
-                    GameObject loggerObject = new GameObject("_FacebookRequestManager");
-                    GameObject.DontDestroyOnLoad(loggerObject);
-                    _instance = loggerObject.AddComponent<FacebookRequestManager>();
+                    GameObject managerObject = new GameObject("_FacebookRequestManager");
+                    GameObject.DontDestroyOnLoad(managerObject);
+                    _instance = managerObject.AddComponent<FacebookRequestManager>();
                 }
 
                 return _instance;
